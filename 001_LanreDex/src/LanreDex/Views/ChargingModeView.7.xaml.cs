@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LanreDex.Views
+{
+    public partial class ChargingModeView : ContentPage
+    {
+        /// <summary>
+        /// Values are implicit from zero, so reordering members changes their numbers.
+        /// </summary>
+        enum OptionType
+        {
+            MainAccount, BonusAccount, Card, AddCard, GPWebpay,
+            WriteCard, WriteCard2, WriteCard3, WriteCard4
+        }
+    }
+}
