@@ -1,8 +1,3 @@
-using Norrivio.Chargers.Resources;
-using Norrivio.Chargers.Shared.ApiTranslations;
-using Norrivio.Chargers.Shared.Extentions;
-using static Norrivio.Chargers.BackendCommon.ClientSetup;
-
 namespace Norrivio.Chargers.BackendCommon
 {
 	/// <summary>
@@ -371,7 +366,11 @@ namespace Norrivio.Chargers.BackendCommon
 		[Translation("WinCC OA")]
 		WinCC,
 		[Translation("Operator App")]
-		OperatorApp
+		OperatorApp,
+		[Translation("Xamarin")]
+		Xamarin,
+		[Translation("Touch screen")]
+		TouchScreen
 	}
 
 	/// <summary>

@@ -1,0 +1,9 @@
+using System.Runtime.Serialization;
+
+namespace Norrivio.Chargers.BackendCommon
+{
+	[DataContract]
+	public class CategoryData
+	{
+	}
+}
