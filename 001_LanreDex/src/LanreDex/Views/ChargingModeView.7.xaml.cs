@@ -3,15 +3,13 @@ using Xamarin.Forms.Xaml;
 
 namespace LanreDex.Views
 {
-    public partial class ChargingModeView : ContentPage
-    {
         /// <summary>
         /// Values are implicit from zero, so reordering members changes their numbers.
         /// </summary>
-        enum OptionType
+        public enum OptionType
         {
             MainAccount, BonusAccount, Card, AddCard, GPWebpay,
-            WriteCard, WriteCard2, WriteCard3, WriteCard4
+            WriteCard, WriteCard2, WriteCard3, WriteCard4,
+            BonusBalance, AppleToPay
         }
-    }
 }

@@ -8,7 +8,6 @@ using XLabs.Serialization;
 
 namespace LanreDex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MainMenuView : MasterCommonPage
     {
         void UpdateCurrentPage() {

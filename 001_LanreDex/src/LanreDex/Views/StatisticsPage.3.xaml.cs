@@ -1,7 +1,5 @@
 namespace LanreDex.Views
 {
-    public partial class StatisticsPage
-    {
         #region Enums
 
         enum StatisticMode
@@ -24,5 +22,4 @@ namespace LanreDex.Views
         }
 
         #endregion
-    }
 }

@@ -1,0 +1,7 @@
+namespace LanreDex.Helpers
+{
+    public interface ICloseApp
+    {
+        void CloseApp();
+    }
+}

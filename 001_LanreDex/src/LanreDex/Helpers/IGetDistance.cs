@@ -1,0 +1,7 @@
+namespace LanreDex.Helpers
+{
+    public interface IGetDistance
+    {
+        double GetDistanceBetweenCoordinates(double lat, double lon, double lat2, double lon2);
+    }
+}

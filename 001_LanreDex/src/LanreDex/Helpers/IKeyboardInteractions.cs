@@ -1,0 +1,10 @@
+using System;
+
+namespace LanreDex.Helpers
+{
+    public interface IKeyboardInteractions
+    {
+        event EventHandler KeyboardIsShown;
+        void HideKeyboard();
+    }
+}

@@ -1,0 +1,8 @@
+namespace LanreDex.Helpers
+{
+    public interface IMediaService
+    {
+        byte[] ResizeImage(byte[] imageData, float width, float height);
+        byte[] ResizeImage(string imagePath, float width, float height);
+    }
+}

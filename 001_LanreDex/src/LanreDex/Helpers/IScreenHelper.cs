@@ -1,0 +1,8 @@
+namespace LanreDex.Helpers
+{
+    public interface IScreenHelper
+    {
+        double GetDensity();
+        double GetPixelsFromDpi(double dpi);
+    }
+}

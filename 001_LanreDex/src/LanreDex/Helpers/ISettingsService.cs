@@ -1,0 +1,7 @@
+namespace LanreDex.Helpers
+{
+    public interface ISettingsService
+    {
+        void OpenSettings();
+    }
+}

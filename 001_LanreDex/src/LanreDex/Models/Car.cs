@@ -1,0 +1,13 @@
+using Norrivio.Chargers.BackendCommon;
+
+namespace LanreDex.Models
+{
+    /// <summary>
+    /// A customer's car with the text and picture the car pickers show.
+    /// </summary>
+    public class Car : CarData
+    {
+        public string BrandAndModelAndYear => $"{Brand} {Model}";
+        public string ImageUrl { get; set; }
+    }
+}
