@@ -534,7 +534,7 @@ namespace LanreDex
                 {
                     var session = await DataManager.GetChargingSession(sessionId);
                     var others = ChargingSessions.Where(s => s.Id != sessionId).ToList();
-                    bool active = session != null && session.ChargeStopDateEpochtime == null;
+                    bool active = session != null && session.Status != ChargingSessionStatusEnum.SessionDone.ToString();
                     if (active)
                     {
                         others.Add(session);

@@ -1,4 +1,3 @@
-using Norrivio.Chargers.BackendCommon.Exceptions;
 using LanreDex.Helpers;
 using Xamarin.Forms;
 

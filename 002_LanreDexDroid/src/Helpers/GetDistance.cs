@@ -1,5 +1,4 @@
 using System;
-using Stormlion.PhotoBrowser;
 using LanreDex.Helpers;
 using Xamarin.Essentials;
 

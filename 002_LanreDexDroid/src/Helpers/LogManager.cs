@@ -2,7 +2,6 @@ using System.IO;
 using System.Threading.Tasks;
 using LanreDex.Helpers;
 using System.Linq;
-using LanreDex.Renderers;
 using Android.OS;
 using System.Collections.Generic;
 using Android.App;

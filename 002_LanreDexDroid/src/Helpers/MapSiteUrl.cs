@@ -1,9 +1,6 @@
 using System;
 using Norrivio.Chargers.BackendCommon;
-using Norrivio.Chargers.BackendCommon.Requests;
-using Norrivio.Chargers.BackendCommon.Response;
 using LanreDex.Helpers;
-using LanreDex.Resources;
 using Xamarin.Forms;
 
 namespace LanreDex.Droid.Helpers

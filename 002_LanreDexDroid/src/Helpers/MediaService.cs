@@ -1,5 +1,4 @@
 using Android.Graphics;
-using Java.Security;
 using System;
 using System.IO;
 using LanreDex.Helpers;

@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Widget;
 using LanreDex.Helpers;
-using LanreDex.Resources;
 using Xamarin.Forms;
 
 namespace LanreDex.Droid.Helpers
@@ -20,7 +19,7 @@ namespace LanreDex.Droid.Helpers
             lock (showLock)
             {
                 toast?.Cancel();
-                toast = Android.Widget.Toast.MakeText(Android.App.Application.Context, message, ToastLength.Long);
+                toast = Android.Widget.Toast.MakeText(Android.App.Application.Context, message, ToastLength.Short);
                 toast.Show();
             }
         }
@@ -30,7 +29,7 @@ namespace LanreDex.Droid.Helpers
             lock (showLock)
             {
                 toast?.Cancel();
-                toast = Android.Widget.Toast.MakeText(Android.App.Application.Context, message, ToastLength.Short);
+                toast = Android.Widget.Toast.MakeText(Android.App.Application.Context, message, ToastLength.Long);
                 toast.Show();
             }
         }
