@@ -28,6 +28,7 @@ namespace LanreDex.Droid
             DependencyService.Register<ICloseApplication, CloseApplication>();
             DependencyService.Register<ICredentialsManager, CredentialsManager>();
             DependencyService.Register<IGetDistance, GetDistance>();
+            DependencyService.Register<IKeyboardInteractions, KeyboardInteractions>();
             DependencyService.Register<ILogManager, LogManager>();
             DependencyService.Register<IMapSiteUrl, MapSiteUrl>();
             DependencyService.Register<IMediaService, MediaService>();

@@ -401,6 +401,7 @@ namespace LanreDex.Backend
             session.ChargeStopDateEpochtime = session.SessionStopDateEpochtime = now;
             session.Status = ChargingSessionStatusEnum.SessionDone.ToString();
             session.StopReason = reason.ToString();
+            session.StateOfChargingStation = ChargingSessionState.Finished;
             session.EnergyMeterStop = session.EnergyConsumed;
             session.Power = session.Current = 0;
             var port = Ports[(long)session.PortId];
@@ -431,6 +432,7 @@ namespace LanreDex.Backend
         {
             if (session.Status == ChargingSessionStatusEnum.ReservationStarted.ToString())
             {
+                session.ReservationStatus = eReservationStatus.Canceled;
                 EndReservation(session);
             }
             else if (session.Status == ChargingSessionStatusEnum.ChargingStarted.ToString() && !reservationOnly)

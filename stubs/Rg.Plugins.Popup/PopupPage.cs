@@ -13,6 +13,11 @@ namespace Rg.Plugins.Popup.Pages
             get { return (bool)GetValue(CloseWhenBackgroundIsClickedProperty); }
             set { SetValue(CloseWhenBackgroundIsClickedProperty, value); }
         }
+
+        /// <summary>
+        /// False lets back close the popup; a popup has no navigation stack of its own.
+        /// </summary>
+        protected override bool OnBackButtonPressed() => false;
     }
 }
 

@@ -129,4 +129,8 @@ namespace Xamarin.Essentials
     public static class Permissions
     {
     }
+
+    public class FeatureNotSupportedException : NotSupportedException
+    {
+    }
 }

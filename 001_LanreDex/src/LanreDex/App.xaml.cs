@@ -59,13 +59,13 @@ namespace LanreDex
                 }
             }
         }
-        public static Account MainAcc => GetAccount("Main");
-        public static Account BonusAcc => GetAccount("Bonus");
+        public static CustomerAccount MainAcc => GetAccount("Main");
+        public static CustomerAccount BonusAcc => GetAccount("Bonus");
         public static List<Card> Cards { get; set; } = new List<Card>();
         public static List<RFIDData> RFIDs { get; set; } = new List<RFIDData>();
         public static List<Notifications> Notifications { get; set; } = new List<Notifications>();
         public static List<CarBaseInfo> AllCarsImage { get; set; }
-        public static FilterSettings FilterSettings { get; set; } = new FilterSettings();
+        public static FilterSettings FilterSettings { get; set; } = NewFilterSettings();
         public static Xamarin.Forms.GoogleMaps.Position? CurrentPosition { get; set; }
         public static string DeviceToken { get; } = string.Empty;
         public static string currTheme { get; set; }
@@ -73,7 +73,7 @@ namespace LanreDex
 
         public static IDictionary<long, Station> AllStations { get; } = new ConcurrentDictionary<long, Station>();
         public static ConcurrentQueue<ChargingSessionData> ChargingSessions { get; set; } = new ConcurrentQueue<ChargingSessionData>();
-        public static List<ChargingSessionData> LastChargingSessions { get; set; }
+        public static List<ChargingSession> LastChargingSessions { get; set; }
         public static ICollection<long> EndShowedChargingSessions { get; } = new HashSet<long>();
         public static IDictionary<long, CancellationTokenSource> CancelUpdatingChargingSession { get; } = new ConcurrentDictionary<long, CancellationTokenSource>();
         public static CancellationTokenSource CancelGettingAllStation { get; set; }
@@ -168,10 +168,17 @@ namespace LanreDex
             DefaultCurrency = CurrencyEnum.UAH.ToString()
         };
 
-        static Account GetAccount(string accountType)
+        static FilterSettings NewFilterSettings()
+        {
+            var filter = new FilterSettings();
+            filter.Initialize();
+            return filter;
+        }
+
+        static CustomerAccount GetAccount(string accountType)
         {
             var account = CustomerData?.Accounts?.Find(a => a.AccountType == accountType);
-            return JsonConvert.DeserializeObject<Account>(JsonConvert.SerializeObject(account ?? new AccountData { AccountType = accountType }));
+            return JsonConvert.DeserializeObject<CustomerAccount>(JsonConvert.SerializeObject(account ?? new AccountData { AccountType = accountType }));
         }
 
         #region Navigation
@@ -221,6 +228,8 @@ namespace LanreDex
         }
 
         public static Task BeginInvokeOnMainThreadAsync(Action action) => Device.InvokeOnMainThreadAsync(action);
+
+        public static Task<T> BeginInvokeOnMainThreadAsync<T>(Func<T> func) => Device.InvokeOnMainThreadAsync(func);
 
         #endregion
 
@@ -282,17 +291,16 @@ namespace LanreDex
             }
         }
 
+        /// <summary>
+        /// Shows the "no internet" screen when the device is offline; a server that does not
+        /// answer shows up on the next backend call instead.
+        /// </summary>
         public static async Task CheckInternetConnection()
         {
-            if (IsNoInternetPageExist)
-            {
-                return;
-            }
-            bool internet = Connectivity.NetworkAccess == NetworkAccess.Internet;
-            if (!internet || !await DataManager.Ping())
+            if (!IsNoInternetPageExist && Connectivity.NetworkAccess != NetworkAccess.Internet)
             {
                 IsShowingLoadingPage = true;
-                await MainNavigation.PushPopupAsync(new LoadingPage(internet));
+                await MainNavigation.PushPopupAsync(new LoadingPage(false));
             }
         }
 
@@ -578,7 +586,8 @@ namespace LanreDex
         {
             try
             {
-                LastChargingSessions = (await DataManager.SearchChargingSessions(DateTime.Now.AddMonths(-1), DateTime.Now.AddDays(1)))
+                var sessions = await DataManager.SearchChargingSessions(DateTime.Now.AddMonths(-1), DateTime.Now.AddDays(1));
+                LastChargingSessions = JsonConvert.DeserializeObject<List<ChargingSession>>(JsonConvert.SerializeObject(sessions))
                     ?.OrderByDescending(s => s.Id).ToList();
             }
             catch (Exception ex)

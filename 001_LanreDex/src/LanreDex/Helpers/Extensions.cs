@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 
 namespace LanreDex.Helpers
 {
@@ -23,6 +24,15 @@ namespace LanreDex.Helpers
         public static bool TryAdd<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, KeyValuePair<TKey, TValue> value)
         {
             return TryAdd(dictionary, value.Key, value.Value);
+        }
+
+        public static byte[] ToByteArray(this Stream stream)
+        {
+            using (var memoryStream = new MemoryStream())
+            {
+                stream.CopyTo(memoryStream);
+                return memoryStream.ToArray();
+            }
         }
     }
 }

@@ -22,9 +22,9 @@ namespace LanreDex.Models
     /// </summary>
     public enum StationCostType
     {
+        All,
         Free,
-        Paid,
-        All
+        Paid
     }
 
     public enum StationStatusView

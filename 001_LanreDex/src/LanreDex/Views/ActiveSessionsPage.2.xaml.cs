@@ -1,21 +1,13 @@
 using System.Collections.Generic;
 using Sharpnado.Shades;
-using LanreDex.Resources;
-using LanreDex.ViewModels.Page.Hub;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace LanreDex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ActiveSessionsPage : ContentCommonPage
     {
-        public ActiveSessionsPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the card for one active session. Its rows share the 130-unit height in the ratio
         /// 1.5 : 0.8 : 0.8 : 1 : 1, which gives about 29, 15, 15, 19 and 19 units once the 10 units

@@ -76,13 +76,13 @@ namespace LanreDex.Views
             // live updates.
             ChargingSessionsUpdated += App_ChargingSessionsUpdated;
             SetStaticLabels();
-            if (!DataManager.IsLoggedIn)
+            if (!App.DataManager.IsLoggedIn)
             {
-                MasterCommonPage.SetActiveMenuItem(EMenu.MySessions);
+                App.MasterCommonPage.SetActiveMenuItem(EMenu.MySessions);
             }
             else
             {
-                MasterCommonPage.SetActiveMenuItem(EMenu.MySessions);
+                App.MasterCommonPage.SetActiveMenuItem(EMenu.MySessions);
             }
 
             ListViewActiveSessions.ItemSelected += (sender, e) =>
@@ -136,7 +136,7 @@ namespace LanreDex.Views
                 {
                     if (ChargingSessions.Count == 0)
                     {
-                        List<ChargingSessionData> sessions = await DataManager.GetActiveChargingSessions(CustomerData.Id);
+                        List<ChargingSessionData> sessions = await App.DataManager.GetActiveChargingSessions(App.CustomerData.Id);
                         ChargingSessions = new ConcurrentQueue<ChargingSessionData>(sessions);
                         if (sessions.Count != 0)
                         {

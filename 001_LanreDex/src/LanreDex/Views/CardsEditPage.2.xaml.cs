@@ -7,7 +7,6 @@ namespace LanreDex.Views
 {
     public partial class CardsEditPage : ContentPage
     {
-        string myMonth;
         void Entry_TextChanged(object sender, TextChangedEventArgs e)
         {
             CustomEntry myEntry = (CustomEntry)sender;

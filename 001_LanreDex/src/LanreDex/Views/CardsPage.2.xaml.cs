@@ -2,32 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using LanreDex.Models;
-using LanreDex.Response;
 using LanreDex.Services;
 using Newtonsoft.Json;
-using LanreDex.Models.Commands;
-using LanreDex.Models.ModelsApi;
-using LanreDex.Commands;
 using System.Net.Http;
-using IterativeApi;
-using IterativeApi.Abstraction;
 using Xamarin.Forms;
-using LanreDex.View.Shared;
-using LanreDex.View.Shared.ChargingRefund;
-using LanreDex.Validations;
-using LanreDex.View.Payment;
-using LanreDex.ViewModels.Payment;
-using LanreDex.Models.ShowMessage;
 using LanreDex.Helpers;
 
 namespace LanreDex.Views
 {
     public partial class CardsPage : ContentPage
     {
-        public CardsPage()
-        {
-            InitializeComponent();
-        }
 		async void Handle_Tapped(object sender, System.EventArgs e)
 		{
 			var answer = await DisplayAlert(null, LanreDex.Res.BankCardsResource.DeleteCard + "?", LanreDex.Res.BankCardsResource.Yes, LanreDex.Res.BankCardsResource.No);

@@ -13,7 +13,6 @@ using Norrivio.Chargers.BackendCommon;
 using Microsoft.AppCenter.Crashes;
 using Rg.Plugins.Popup.Navigation;
 using LanreDex.Helpers;
-using LanreDex.Popups;
 using LanreDex.Res;
 using Application = Xamarin.Forms.Application;
 
@@ -30,7 +29,7 @@ namespace LanreDex.Views
 
         bool fromAccount = true;
 
-        public CarsEditPage(bool fromAccount, CarData existCar = null, bool isMainCar = false)
+        public CarsEditPage(bool fromAccount = true, CarData existCar = null, bool isMainCar = false)
         {
             InitializeComponent();
             // On Android the pickers are shown directly and the overlay labels are hidden. On

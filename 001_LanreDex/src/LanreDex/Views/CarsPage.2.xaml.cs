@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LanreDex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CarsPage : ContentCommonPage
     {
         /// <summary>

@@ -20,6 +20,7 @@ namespace LanreDex.Views
         public CarsPage()
         {
             InitializeComponent();
+            ListViewCars.ItemTemplate = new DataTemplate(CreateCarCell);
         }
 
         public bool IsRefreshing

@@ -1,10 +1,7 @@
 using System;
 using OnScreenSizeMarkup.Forms;
-using LanreDex.Controls;
 using LanreDex.Helpers;
-using LanreDex.ServiceAPI;
 using LanreDex.Views;
-using LanreDex.Views.MessageBox;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
@@ -14,6 +11,12 @@ namespace LanreDex.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChargingEndView : ContentPage
     {
+        /// <summary>
+        /// The value-and-caption circle (a CircleData item) as a DataTemplate, for
+        /// ChargingProcessView's DataTypeCarousel.
+        /// </summary>
+        public static DataTemplate PercentTemplate => new DataTemplate(() => new ChargingEndView().LoadPercentTemplate());
+
         private object LoadPercentTemplate()
         {
             var layout = new StackLayout

@@ -12,21 +12,16 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Reflection;
 using System.Threading;
-using LanreDex.Workers;
-using LanreDex.DataClasses;
 using LanreDex.Helpers;
 using LanreDex.Res;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static LanreDex.Helpers.ImageHelper;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
 using XLabs;
 using BadgeView.Shared;
 using LanreDex.Models;
-using static LanreDex.Views.AddPayCardSKView;
-using LanreDex.Views._3._0._Login_View;
 
 namespace LanreDex.Views
 {

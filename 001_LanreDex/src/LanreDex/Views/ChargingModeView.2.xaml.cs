@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-using ChargingModeViews;
 
 using Norrivio.Chargers.BackendCommon;
 using Norrivio.Chargers.FrontendCommon;
@@ -24,9 +23,7 @@ using Xamarin.Forms.Xaml;
 using Application = Xamarin.Forms.Application;
 using CheckBox = Xamarin.Forms.CheckBox;
 using ListView = Xamarin.Forms.ListView;
-using Permissions = Plugin.Permissions.Permissions;
 using Shrek = LanreDex.Helpers.Toast;
-using ToastDuration = LanreDex.BackendProxies.ToastDuration;
 
 namespace LanreDex.Views
 {

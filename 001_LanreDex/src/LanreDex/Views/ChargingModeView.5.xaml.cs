@@ -5,18 +5,15 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
-using Norrivio.ChargersXF.Services;
 using Xamarin.Essentials;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 using LanreDex.Helpers;
 using Norrivio.Chargers.BackendCommon;
 using Norrivio.Chargers.FrontendCommon;
-using LanreDex.Helpers.Navigation;
 using Rg.Plugins.Popup.Extensions;
 using LanreDex.Services;
 using LanreDex.Models;
-using LanreDex.Home;
 
 namespace LanreDex.Views
 {
@@ -30,7 +27,8 @@ namespace LanreDex.Views
         /// restored first, then the input is validated, then the payment service is chosen, then
         /// the currency is checked, and only then is the backend start call made.
         /// </summary>
-        private async Task<bool> StartChargingSessionAsync()
+        /// <param name="lastSession">A past session to repeat (its amount, mode, tariff and payment); null starts from the choices on screen.</param>
+        public async Task<bool> StartCharging(Models.ChargingSession lastSession = null)
         {
             // The "Add" entry in the card list is a placeholder, not a real card, so choosing it
             // opens the card editor instead of starting anything.
@@ -855,18 +853,18 @@ namespace LanreDex.Views
                         if (isReserv)
                         {
                             await App.PushAsync(new PayConfirmView(card: card,
-                                sum: chargingData.PaymentString,
-                                type: PayConfirmView.PaymentType.Card,
+                                data: chargingData.PaymentString,
+                                paymentType: PayConfirmView.PaymentType.Card,
                                 chargingSessionId: chargingSession.Id,
-                                isTariff: false, isReserve: true));
+                                isFromRefill: false, isReserv: true));
                         }
                         else
                         {
                             await App.PushAsync(new PayConfirmView(card: card,
-                                sum: chargingData.PaymentString,
-                                type: PayConfirmView.PaymentType.Card,
+                                data: chargingData.PaymentString,
+                                paymentType: PayConfirmView.PaymentType.Card,
                                 chargingSessionId: chargingSession.Id,
-                                isTariff: false, isReserve: false));
+                                isFromRefill: false, isReserv: false));
                         }
                     }
                     else

@@ -8,7 +8,6 @@ using Norrivio.Chargers.FrontendCommon;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
-using LanreDex.Controllers;
 using LanreDex.Helpers;
 using LanreDex.Models;
 using LanreDex.Res;

@@ -3,14 +3,12 @@ using Xamarin.Forms.Xaml;
 using LanreDex.Views;
 using Xamarin.Essentials;
 using LanreDex.Helpers;
-using LanreDex.Views.MainStack;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Xamarin.Forms.Internals;
 
 namespace LanreDex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChargingProcessView : ContentPage
     {
         public ChargingProcessView()

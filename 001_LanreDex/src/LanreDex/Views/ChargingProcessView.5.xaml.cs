@@ -1,9 +1,6 @@
-using LanreDex.Resources.Languages;
-using LanreDex.Views.PopUp;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms.Xaml;
-using LanreDex.Business;
 using GoogleMaps.Clustering;
 using Plugin.Geolocator.Abstractions;
 using Newtonsoft.Json;
@@ -19,14 +16,8 @@ using Plugin.Connectivity;
 
 namespace LanreDex.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ChargingProcessView : ContentPage
 	{
-		public ChargingProcessView()
-		{
-			InitializeComponent();
-		}
-
 		/// <summary>
 		/// Builds the template for one progress-bar item; the bindings expect a context exposing
 		/// Width, Battery, TextColor and BatterySvg.

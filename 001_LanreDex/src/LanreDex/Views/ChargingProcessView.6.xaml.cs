@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LanreDex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChargingProcessView : ContentPage
     {
         /// <summary>

@@ -5,16 +5,13 @@ using Norrivio.Chargers.BackendCommon;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using LanreDex.Models;
-using LanreDex.Resources;
 using LanreDex.Services;
 using LanreDex.Views;
-using LanreDex.Views.MainMenu;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace LanreDex.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class FilterStationsView : ContentPage
 	{
 		private async void ActiveSessionClicked(object sender, EventArgs e)

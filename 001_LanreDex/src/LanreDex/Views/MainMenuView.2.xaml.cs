@@ -5,7 +5,6 @@ namespace LanreDex.Views {
     using FFImageLoading.Svg.Forms;
     using Newtonsoft.Json;
     using Rg.Plugins.Popup.Extensions;
-    using LanreDex.Classes;
     using LanreDex.Helpers;
     using LanreDex.Models;
     using LanreDex.Res;

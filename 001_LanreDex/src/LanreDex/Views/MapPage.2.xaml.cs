@@ -14,15 +14,7 @@ using Norrivio.Chargers.FrontendCommon;
 using LanreDex.Models;
 using LanreDex.Helpers;
 using LanreDex.Services;
-using LanreDex.Messages.Details;
-using LanreDex.Messages.Commands;
-using LanreDex.Controllers;
-using LanreDex.Services.DialogService;
-using LanreDex.Controllers.MenuControllers;
-using LanreDex.Controllers.MapViewControllers;
 using Rg.Plugins.Popup.Extensions;
-using LanreDex.Controllers.ReservationControllers;
-using LanreDex.Controllers.UserControllers;
 
 using Norrivio.Chargers.BackendCommon;
 using Microsoft.AppCenter.Crashes;
@@ -349,7 +341,7 @@ namespace LanreDex.Views
                 Dictionary<string, Station> filteredStations = new Dictionary<string, Station>(this.stations.Count);
                 foreach (KeyValuePair<string, Station> pair in this.stations)
                 {
-                    if (this.IsFilterAcceptStation(pair.Value) && !filteredStations.ContainsKey(pair.Key))
+                    if (IsFilterAcceptStation(pair.Value) && !filteredStations.ContainsKey(pair.Key))
                         filteredStations.Add(pair.Key, pair.Value);
                 }
                 try

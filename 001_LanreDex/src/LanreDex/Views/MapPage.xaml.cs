@@ -14,7 +14,6 @@ using Microsoft.AppCenter.Crashes;
 using Plugin.Geolocator;
 using Rg.Plugins.Popup;
 using LanreDex.Controls;
-using LanreDex.Controls.SearchPopupList;
 using LanreDex.Helpers;
 using LanreDex.Models;
 using LanreDex.Res;
@@ -410,7 +409,7 @@ namespace LanreDex.Views
             {
               try
               {
-                if (MapManager.GpsEnabled)
+                if (Services.MapManager.GpsEnabled)
                 {
                   // The map is moved once to the current known position and again after it is
                   // refreshed. The flag is cleared only on success, so later visits stop
@@ -619,17 +618,17 @@ namespace LanreDex.Views
               EnableGps();
               // GpsEnabled is set true as soon as the user agrees to open settings, before
               // location is actually switched on.
-              MapManager.GpsEnabled = true;
+              Services.MapManager.GpsEnabled = true;
             }
             else
             {
-              MapManager.GpsEnabled = false;
+              Services.MapManager.GpsEnabled = false;
             }
           }
 
           else
           {
-            MapManager.GpsEnabled = false;
+            Services.MapManager.GpsEnabled = false;
           }
         }
 

@@ -10,15 +10,9 @@ using Xamarin.Forms.GoogleMaps;
 using Norrivio.Chargers.FrontendCommon;
 using Norrivio.Chargers.BackendCommon;
 
-using LanreDex.Messages;
 using LanreDex.Models;
 using LanreDex.Helpers;
-using LanreDex.Triggers;
-using LanreDex.P2P;
 using LanreDex.Views;
-
-using OnScreenSizeXamarin;
-using OnScreenSizeXamarin.ViewModels;
 
 using GoogleMaps.Clustering.Data.Geometry;
 using Newtonsoft.Json;

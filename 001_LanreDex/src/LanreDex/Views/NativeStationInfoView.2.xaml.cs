@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using LanreDex.Helpers;
-using LanreDex.Localization;
 using LanreDex.Models;
 using LanreDex.Res;
 using Xamarin.Forms;

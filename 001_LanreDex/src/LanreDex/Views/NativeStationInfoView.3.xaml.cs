@@ -6,16 +6,11 @@ using Microsoft.AppCenter.Crashes;
 using Rg.Plugins.Popup.Services;
 using Sharpnado.Shades;
 using LanreDex.Helpers;
-using LanreDex.Helpers.Lang;
-using LanreDex.Helpers.ParticalTime;
-using LanreDex.Services.Interfaces;
-using LanreDex.ViewModels.MapView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace LanreDex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NativeStationInfoView : ContentView
     {
         private NativeStationInfoView This;
@@ -66,27 +61,6 @@ namespace LanreDex.Views
         private ImageButton ButtonRoute;
         private Image RouteImg;
         private Image ToolImg;
-
-        public NativeStationInfoView()
-        {
-            InitializeComponent();
-
-            this.BackgroundColor = Color.Transparent;
-            #region stGestures
-            var BackgroundGridTapGestureRecognizer = new TapGestureRecognizer();
-            BackgroundGridTapGestureRecognizer.Tapped += NativeStationInfoView_Tapped;
-            this.GestureRecognizers.Add(BackgroundGridTapGestureRecognizer);
-            var swipeRightGestureRecognizer = new SwipeGestureRecognizer { Direction = SwipeDirection.Up };
-            swipeRightGestureRecognizer.Swiped += OnSwiped;
-            this.GestureRecognizers.Add(swipeRightGestureRecognizer);
-            var swipeDownGestureRecognizer = new SwipeGestureRecognizer { Direction = SwipeDirection.Down };
-            swipeDownGestureRecognizer.Swiped += OnSwipedDownNativeStation;
-            this.GestureRecognizers.Add(swipeDownGestureRecognizer);
-
-            #endregion
-
-           
-        }
 
         /// <summary>
         /// Builds the whole card in code. The row and column fields kept here are resized later by
@@ -661,94 +635,5 @@ namespace LanreDex.Views
 
             Content = MainGrid;
         }
-
-        /// <summary>
-        /// Wired to both the quick-start area tap and the arrow animation's Clicked event, so it
-        /// may run more than once. Every step sets a fixed value, so repeating it changes nothing.
-        /// </summary>
-        public void QuickStart_Tapped(object sender, EventArgs e)
-        {
-            try
-            {
-                // Collapses columns 2 to 5 so only the first two InfoGrid columns keep any width.
-                InfoColumn2.Width = 0;
-                InfoColumn3.Width = 0;
-                InfoColumn4.Width = 0;
-                InfoColumn5.Width = 0;
-
-                // Splits the card's measured width between the two remaining columns, minus 8
-                // each. For example, a width of 400 gives 192 per column. This reads
-                // MainGrid.Width, so it depends on the card having been laid out.
-                double widthOneColumn = MainGrid.Width / 2 - 8;
-
-                InfoColumn0.Width = new GridLength(widthOneColumn, GridUnitType.Absolute);
-                InfoColumn1.Width = new GridLength(widthOneColumn, GridUnitType.Absolute);
-
-                // With every info row at zero height, the name, address, status, dots and
-                // quick-start area all disappear.
-                InfoRow0.Height = 0;
-                InfoRow1.Height = 0;
-                InfoRow2.Height = 0;
-                InfoRow3.Height = 0;
-                InfoRow4.Height = 0;
-                InfoRow5.Height = 0;
-                InfoRow6.Height = 0;
-                InfoRow7.Height = 0;
-
-
-                IsShowRek = false;
-                DistanceInfoGrid.IsVisible = false;
-
-                // Swaps the body height from 210 in Row2 to 100 in Row3, which is what shrinks the
-                // card.
-                Row2.Height = 0;
-                // The converter parses "100" as an absolute height of 100.
-                Row3.Height = (GridLength)new Xamarin.Forms.GridLengthTypeConverter().ConvertFromInvariantString("100");
-
-                repeatSessionButton.IsVisible = false;
-            }
-            catch (Exception ex)
-            {
-
-                // Failures are reported to App Center instead of crashing the map page.
-                Crashes.TrackError(ex);
-            }
-        }
-
-        public void StartingLastSession(object sender, EventArgs e)
-        {
-            try
-            {
-                // The session is repeated only when a map is attached. Otherwise the tap does
-                // nothing.
-                if (GoogleMap != null)
-                    CurrentSession.RepeatSession(GoogleMap.ViewModel);
-            }
-            catch (Exception ex)
-            {
-
-                Crashes.TrackError(ex);
-            }
-        }
-
-        #region GoogleMap
-
-        public void CellGoogleMap_Tapped(object sender, EventArgs e)
-        {
-            try
-            {
-                // Needs the BindingContext to be a MapViewModel. Any other context or a null
-                // throws here, and that error is caught and reported below.
-                var ps = (MapViewModel)this.BindingContext;
-                ps.GoToRute();
-            }
-            catch (Exception ex)
-            {
-
-                Crashes.TrackError(ex);
-            }
-        }
-
-        #endregion
     }
 }

@@ -21,6 +21,17 @@ namespace LanreDex.Views
         {
             Console.WriteLine($"----------NativeStationInfoView-----------");
             InitializeComponent();
+            #region stGestures
+            var BackgroundGridTapGestureRecognizer = new TapGestureRecognizer();
+            BackgroundGridTapGestureRecognizer.Tapped += NativeStationInfoView_Tapped;
+            this.GestureRecognizers.Add(BackgroundGridTapGestureRecognizer);
+            var swipeRightGestureRecognizer = new SwipeGestureRecognizer { Direction = SwipeDirection.Up };
+            swipeRightGestureRecognizer.Swiped += OnSwiped;
+            this.GestureRecognizers.Add(swipeRightGestureRecognizer);
+            var swipeDownGestureRecognizer = new SwipeGestureRecognizer { Direction = SwipeDirection.Down };
+            swipeDownGestureRecognizer.Swiped += OnSwipedDownNativeStation;
+            this.GestureRecognizers.Add(swipeDownGestureRecognizer);
+            #endregion
             // XAML bindings resolve against this view until a caller replaces BindingContext. The
             // map tap handler casts BindingContext to Station.
             BindingContext = this;
@@ -266,7 +277,7 @@ namespace LanreDex.Views
                         if (allSessionFotCurrentPort.Count != 0)
                         {
                             allSessionFotCurrentPort.Sort((a, b) => DateTime.Compare(a.ChargeStopDate.Value, b.ChargeStopDate.Value));
-                            ChargingSessionList.Add(allSessionFotCurrentPort.Last());
+                            ChargingSessionList.Add(JsonConvert.DeserializeObject<ChargingSession>(JsonConvert.SerializeObject(allSessionFotCurrentPort.Last())));
 
                         }
                     }

@@ -3,8 +3,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Norrivio.Chargers.BackendCommon;
 using Plugin.Messaging;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using LanreDex.Helpers;
 using LanreDex.Models;
 using LanreDex.Res;
@@ -133,7 +131,7 @@ namespace LanreDex.Views
                                 isProcessStarted = true;
 
                                 if (isReserv)
-                                    await App.PushAsync(new ReservProcessPage(chargingSessionData, forceStart: false));
+                                    await App.PushAsync(new ReservProcessPage(chargingSessionData, isFromMap: false));
                                 else
                                     await App.PushAsync(new ChargingProcessView(chargingSessionData, true));
                             }
@@ -194,7 +192,7 @@ namespace LanreDex.Views
                     if (chargingSessionData != null)
                 {
                         if (isReserv)
-                            await App.PushAsync(new ReservProcessPage(chargingSessionData, forceStart: false));
+                            await App.PushAsync(new ReservProcessPage(chargingSessionData, isFromMap: false));
                         else
                             await App.PushAsync(new ChargingProcessView(chargingSessionData, true));
                     }

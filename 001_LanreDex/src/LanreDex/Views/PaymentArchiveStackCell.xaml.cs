@@ -4,8 +4,6 @@ using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using LanreDex.Models;
 using LanreDex.Res;
-using LanreDex.Views.ReusableXamarinUIComponents;
-using LanreDex.Views.ReusableXamarinUIComponents.Button;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

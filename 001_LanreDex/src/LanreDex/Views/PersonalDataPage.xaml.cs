@@ -9,8 +9,6 @@ using System.Linq;
 using System.Reflection;
 using LanreDex.Models;
 using LanreDex.Res;
-using LanreDex.TableModels;
-using LanreDex.ViewsWeb;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

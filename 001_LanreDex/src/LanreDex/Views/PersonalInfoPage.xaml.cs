@@ -151,7 +151,7 @@ namespace LanreDex.Views
             {
                 // The window runs from the earliest possible date to one day after now.
                 App.Notifications = await App.DataManager.GetNotifications(App.CustomerData?.Id, DateTime.MinValue, DateTime.Now.AddDays(1), 50);
-                List<PushNotificationHistoryData> newNotifications = new List<PushNotificationHistoryData>();
+                List<Notifications> newNotifications = new List<Notifications>();
                 if (App.Notifications.Count != 0)
                 {
                     // With no stored "CountBadge" date, the first notification's own date is the

@@ -1,8 +1,6 @@
 using XLabs.Ioc;
 using ZXing;
 using ZXing.Net.Mobile.Forms;
-using SELVEMEX_UGV.Utils;
-using SELVEMEX_UGV.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static ZXing.Net.Mobile.Forms.ZXingScannerPage;

@@ -18,7 +18,6 @@ using FFImageLoading;
 using Newtonsoft.Json;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter;
-using Norrivio.Chargers.BackendCommon.Responses;
 
 namespace LanreDex.Views
 {
@@ -463,11 +462,11 @@ namespace LanreDex.Views
                         {
                             // For a bank card, the stored name is the masked number rather than
                             // the generic label.
-                            pay = new PayOption(option: null, name: currentItem.SecureCardNumber, description: "CARD");
+                            pay = new PayOption(option: null, optionName: currentItem.SecureCardNumber, optionDescription: "CARD");
                         }
                         else
                         {
-                            pay = new PayOption(option: null, name: currentItem.AboutCard, description: "CARD");
+                            pay = new PayOption(option: null, optionName: currentItem.AboutCard, optionDescription: "CARD");
                         }
                         var objectJson = JsonConvert.SerializeObject(pay);
                         // The chosen option is kept under the "card" preference key as JSON.

@@ -12,10 +12,7 @@ using Norrivio.Chargers.BackendCommon;
 using Newtonsoft.Json;
 
 using LanreDex.Helpers;
-using LanreDex.Helpers.Notifications;
 using LanreDex.Res;
-using LanreDex.Views.PopUpPages;
-using LanreDex.Views.PopUpPages.DocumentsVeiws;
 
 namespace LanreDex.Views
 {

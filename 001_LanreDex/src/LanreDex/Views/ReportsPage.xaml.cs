@@ -11,7 +11,6 @@ using LanreDex.Controls;
 using LanreDex.Helpers;
 using LanreDex.Models;
 using LanreDex.Res;
-using LanreDex.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

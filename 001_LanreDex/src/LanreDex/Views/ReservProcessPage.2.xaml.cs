@@ -10,8 +10,6 @@ namespace LanreDex.Views
 {
     public partial class ReservProcessPage : ContentPage
     {
-        private ChargingSessionData chargingSessionData;
-
         /// <summary>
         /// Polls every 1.5 s until the reservation time runs out, the session is re-fetched, or
         /// cancelTimer is cancelled; cancellations end silently and other errors go to App Center.

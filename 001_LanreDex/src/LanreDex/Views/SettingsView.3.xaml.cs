@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Norrivio.Chargers.BackendCommon;
 using LanreDex.Controls;
-using LanreDex.Localisation;
 using LanreDex.Models;
 using Xamarin.Forms;
 using Newtonsoft.Json;
-using LanreDex.Views.AreaResources.SubPages.LegalInformationView;
 using LanreDex.Res;
 
 namespace LanreDex.Views

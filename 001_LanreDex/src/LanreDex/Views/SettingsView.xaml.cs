@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Plugin.Connectivity;
-using LanreDex.Resx;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

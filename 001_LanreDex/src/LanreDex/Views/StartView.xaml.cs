@@ -1,8 +1,5 @@
 using System;
-using SELVEMEX_UGV.InterfacesCRL;
-using SELVEMEX_CommonSLR;
 using Microsoft.AppCenter.Crashes;
-using LanreDex.Enums;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -16,10 +16,7 @@ using LanreDex.Views.MAC1.LoginView.MAC1.ChoiceCharging;
 using Newtonsoft.Json;
 using FFImageLoading;
 using Rg.Plugins.Popup.Events;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using LanreDex.Controls;
-using LanreDex.Controls.ProgressBars;
 
 namespace LanreDex.Views
 {
@@ -508,7 +505,7 @@ namespace LanreDex.Views
             updateNativeDataCancelSource = new CancellationTokenSource();
             // The refresh runs in the background without being awaited. Cancelling the token
             // source in OnDisappearing is how it is stopped.
-            Task.Run(UpdateNativeStationsData).Forget();
+            Task.Run(UpdateStationData).Forget();
 
             InfoPanel.SetRouteButtonVision(station.Status);
 

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using System.Threading.Tasks;
-using LanreDex.Abstractions;
 using LanreDex.Helpers;
 using LanreDex.Models;
 using LanreDex.Res;

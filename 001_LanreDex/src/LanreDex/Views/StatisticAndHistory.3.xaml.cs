@@ -6,7 +6,6 @@ using Norrivio.Chargers.BackendCommon;
 using Microcharts;
 using SkiaSharp;
 using LanreDex.Models;
-using LanreDex.Utilities;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -13,7 +13,6 @@ using LanreDex.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;
 using Xamarin.Forms.Xaml;
-using AppSettings = LanreDex.Helpers.AppSettings;
 
 namespace LanreDex.Views
 {

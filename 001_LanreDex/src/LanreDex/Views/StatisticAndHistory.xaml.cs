@@ -1,9 +1,5 @@
 using Norrivio.Chargers.BackendCommon;
 
-using OxyPlot;
-using OxyPlot.Axes;
-using OxyPlot.Series;
-
 using PanCardView.EventArgs;
 
 using Rg.Plugins.Popup.Extensions;

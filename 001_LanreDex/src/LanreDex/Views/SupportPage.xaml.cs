@@ -2,9 +2,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using LanreDex.Helpers;
-using LanreDex.Services.Proxy;
 using Norrivio.Chargers.BackendCommon;
-using LanreDex.dataClient;
 using System.Linq;
 using System.Collections.Generic;
 using Microsoft.AppCenter.Crashes;
@@ -15,7 +13,6 @@ using Newtonsoft.Json;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter;
 using LanreDex.Res;
-using LanreDex.ViewModels;
 using Xamarin.Forms.Xaml;
 
 namespace LanreDex.Views

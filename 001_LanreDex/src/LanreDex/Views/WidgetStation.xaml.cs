@@ -98,7 +98,7 @@ namespace LanreDex.Views
                         if (chargingSession == null)
                         {
                             await this.Navigation.PopAllPopups();
-                            this.Navigation.ToastShort(ChargingResource.SessionCompleted);
+                            Toast.ToastShort(this.Navigation, ChargingResource.SessionCompleted);
                         }
                         else
                         {

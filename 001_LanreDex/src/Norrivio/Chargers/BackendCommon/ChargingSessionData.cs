@@ -290,5 +290,9 @@ namespace Norrivio.Chargers.BackendCommon
 		public TariffData IdleTariff { get; set; } = new TariffData();
 		[DataMember(IsRequired = false, EmitDefaultValue = false)]
 		public PaymentData IdlePayment { get; set; } = new PaymentData();
+		[DataMember(IsRequired = false, EmitDefaultValue = false)]
+		public ChargingSessionState StateOfChargingStation { get; set; }
+		[DataMember(IsRequired = false, EmitDefaultValue = false)]
+		public eReservationStatus? ReservationStatus { get; set; }
 	}
 }

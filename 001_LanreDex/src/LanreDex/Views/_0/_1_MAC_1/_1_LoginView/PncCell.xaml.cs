@@ -1,6 +1,5 @@
 using Norrivio.Chargers.BackendCommon;
 using System;
-using LanreDex.Constants;
 using LanreDex.Res;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -26,7 +25,7 @@ namespace LanreDex.Views._0._1_MAC_1._1_LoginView
             if (rfid.Type == Norrivio.Chargers.BackendCommon.RfidType.PnC.ToString())
                 isNFC = true;
 
-            await Navigation.PushAsync(new LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalInfo.RfidEditPage(add:true, rfidnumber: rfid.Value, comment: rfid.Comments, isNfc: isNFC,false,"",rfid));
+            await Navigation.PushAsync(new LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalInfo.RfidEditPage(isEdit:true, placeHolderValue: rfid.Value, placeHolderComment: rfid.Comments, isPlugnCharge: isNFC,false,"",rfid));
 
         }
         private void RemoveCell_Tapped(object sender, EventArgs args)

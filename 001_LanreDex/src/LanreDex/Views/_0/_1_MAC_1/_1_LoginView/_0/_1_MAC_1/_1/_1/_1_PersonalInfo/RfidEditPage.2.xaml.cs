@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using LanreDex.Helpers;
 using LanreDex.Models;
 using LanreDex.Services;
-using LanreDex.Views.Reservation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

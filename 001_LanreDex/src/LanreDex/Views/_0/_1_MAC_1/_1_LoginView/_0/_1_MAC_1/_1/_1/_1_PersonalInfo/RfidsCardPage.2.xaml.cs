@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalInfo
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class RfidsCardPage : ContentPage
 	{
 		RfidsCardPage This;

@@ -5,7 +5,7 @@ namespace LanreDex.Models
     /// <summary>
     /// A customer account (main or bonus) with its amounts as the menu and payment cards show them.
     /// </summary>
-    public class Account : AccountData
+    public class CustomerAccount : AccountData
     {
         public string AvailableAmountStr => AvailableAmount.GetValueOrDefault().ToString("0.00");
         public string HoldedAmountStr => HoldedAmount.GetValueOrDefault().ToString("0.00");
