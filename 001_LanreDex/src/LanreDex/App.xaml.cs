@@ -64,7 +64,7 @@ namespace LanreDex
         public static List<Card> Cards { get; set; } = new List<Card>();
         public static List<RFIDData> RFIDs { get; set; } = new List<RFIDData>();
         public static List<Notifications> Notifications { get; set; } = new List<Notifications>();
-        public static List<CarBaseInfo> AllCarsImage { get; set; }
+        public static List<CarBaseInfo> AllCarsImage { get; set; } = new List<CarBaseInfo>();
         public static FilterSettings FilterSettings { get; set; } = NewFilterSettings();
         public static Xamarin.Forms.GoogleMaps.Position? CurrentPosition { get; set; }
         public static string DeviceToken { get; } = string.Empty;
@@ -159,14 +159,7 @@ namespace LanreDex
             IsApplicationAfterResume = true;
         }
 
-        static CustomerData NewCustomerData() => new CustomerData
-        {
-            Cars = new List<CarData>(),
-            RFIDs = new List<RFIDData>(),
-            Favorites = new List<FavoriteData>(),
-            Accounts = new List<AccountData>(),
-            DefaultCurrency = CurrencyEnum.UAH.ToString()
-        };
+        static CustomerData NewCustomerData() => new CustomerData { DefaultCurrency = CurrencyEnum.UAH.ToString() };
 
         static FilterSettings NewFilterSettings()
         {

@@ -369,16 +369,17 @@ namespace LanreDex.Headless
                     line.Append($" \"{OneLine(value)}\"");
                 }
                 line.Append(extra);
+                string handler = tappable && name == null ? TapHandler(view) : null;
                 if (tappable)
                 {
-                    line.Append(" [tap]");
+                    line.Append(handler == null ? " [tap]" : $" [tap {handler}]");
                 }
                 if (element is VisualElement ve && !ve.IsEnabled)
                 {
                     line.Append(" (disabled)");
                 }
                 text.AppendLine(line.ToString());
-                AddTarget(element, name, value);
+                AddTarget(element, name ?? handler, value);
                 depth++;
             }
             if (element is Label label && label.FormattedText != null)
@@ -578,6 +579,16 @@ namespace LanreDex.Headless
                 }
             }
             throw new InvalidOperationException($"{element.GetType().Name} does not react to a tap");
+        }
+
+        /// <summary>The method a view's tap runs, so an unnamed tappable view can be told apart and tapped by it.</summary>
+        private static string TapHandler(View view)
+        {
+            var field = typeof(TapGestureRecognizer).GetField("Tapped", BindingFlags.Instance | BindingFlags.NonPublic);
+            var method = view.GestureRecognizers.OfType<TapGestureRecognizer>()
+                .Select(tap => (field?.GetValue(tap) as Delegate)?.GetInvocationList()[0].Method.Name)
+                .FirstOrDefault(m => m != null);
+            return method == null || method.StartsWith("<") ? null : method;
         }
 
         private static bool SendTaps(IEnumerable<IGestureRecognizer> recognizers, View sender)

@@ -8,6 +8,9 @@ namespace LanreDex.Models
     public class Car : CarData
     {
         public string BrandAndModelAndYear => $"{Brand} {Model}";
-        public string ImageUrl { get; set; }
+        /// <summary>
+        /// The brand's picture, named after the brand.
+        /// </summary>
+        public string ImageUrl => Brand ?? string.Empty;
     }
 }

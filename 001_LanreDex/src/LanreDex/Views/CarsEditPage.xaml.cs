@@ -138,7 +138,9 @@ namespace LanreDex.Views
 
         protected override async void OnAppearing()
         {
+            SetStaticLabels();
             var brands = await App.DataManager.GetBrands();
+            await Navigation.PopAllPopups();
 
             #region Поправка на быстрый вход
 

@@ -77,10 +77,10 @@ namespace LanreDex.Views
             {
                 lineReaded = r.ReadToEnd();
             }
-            // Each line of the resource becomes one picker item.
+            // Each line of the resource becomes one picker item, without the line's '\r'.
             foreach (var item in lineReaded.Split('\n'))
             {
-                EntryTown.Items.Add(item);
+                EntryTown.Items.Add(item.TrimEnd('\r'));
             }
             EntryTown.Title = PersonalDataResource.City;
             EntryTown.SetDynamicResource(Picker.TitleColorProperty, "mainTextColor");

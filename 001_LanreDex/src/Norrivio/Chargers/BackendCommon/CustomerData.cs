@@ -75,15 +75,15 @@ namespace Norrivio.Chargers.BackendCommon
 		public Int64? DefaultCarId { get; set; }
 
 		[DataMember(IsRequired = false, EmitDefaultValue = false)]
-		public List<CarData> Cars { get; set; }
+		public List<CarData> Cars { get; set; } = new List<CarData>();
 
 		[DataMember(IsRequired = false, EmitDefaultValue = false)]
-		public List<RFIDData> RFIDs { get; set; }
+		public List<RFIDData> RFIDs { get; set; } = new List<RFIDData>();
 
 		[DataMember(IsRequired = false, EmitDefaultValue = false)]
-		public List<FavoriteData> Favorites { get; set; }
+		public List<FavoriteData> Favorites { get; set; } = new List<FavoriteData>();
 
 		[DataMember(IsRequired = false, EmitDefaultValue = false)]
-		public List<AccountData> Accounts { get; set; }
+		public List<AccountData> Accounts { get; set; } = new List<AccountData>();
 	}
 }

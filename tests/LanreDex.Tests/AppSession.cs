@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using LanreDex.Droid;
+using LanreDex.Headless;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms.Platform.Android;
+
+namespace LanreDex.Tests
+{
+    /// <summary>
+    /// The app booted through MainActivity on the headless phone, against a backend stand-in, as
+    /// the README's start runs it. Restart keeps the phone's storage.
+    /// </summary>
+    public sealed class AppSession : IAsyncDisposable
+    {
+        public Backend Backend { get; private set; }
+        public Phone Phone { get; private set; }
+        public string DataDir { get; } = Path.Combine(Path.GetTempPath(), "lanredex-test-" + Guid.NewGuid().ToString("N"));
+
+        public static async Task<AppSession> StartAsync()
+        {
+            var session = new AppSession { Backend = await Backend.StartAsync() };
+            session.Restart();
+            return session;
+        }
+
+        public void Restart()
+        {
+            Environment.SetEnvironmentVariable("LANREDEX_BACKEND", Backend.Url);
+            Environment.SetEnvironmentVariable("LANREDEX_DATA_DIR", DataDir);
+            DeviceScreen.Exit = code => { };
+            DeviceScreen.Run(() =>
+            {
+                foreach (var popup in PopupNavigation.PopupStack.Reverse())
+                {
+                    PopupNavigation.RemovePageAsync(popup);
+                }
+            });
+            App.ClearStaticProperties();
+            Phone = Phone.Start(() => new MainActivity());
+        }
+
+        /// <summary>Runs phone commands, one a line, and returns the last screen.</summary>
+        public string Do(params string[] commands)
+        {
+            string screen = null;
+            foreach (var command in commands)
+            {
+                screen = Phone.Execute(command);
+                if (screen.StartsWith("error:"))
+                {
+                    throw new InvalidOperationException(command + "\n" + screen);
+                }
+            }
+            return screen;
+        }
+
+        public string SignIn(string login = "olena@example.com", string password = "secret123") =>
+            Do($"type EntryLogin {login}", $"type EntryPassword {password}", "tap ButtonLogin");
+
+        public async ValueTask DisposeAsync()
+        {
+            await Backend.DisposeAsync();
+            try
+            {
+                Directory.Delete(DataDir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Threading.Tasks;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LanreDex.Tests
+{
+    public class AppStartTests
+    {
+        [Fact]
+        public async Task TheAppStartsOnTheLoginPage()
+        {
+            await using var app = await AppSession.StartAsync();
+            var screen = app.Do("show");
+            Assert.Contains("== LoginPage", screen);
+            Assert.Contains("RoundedButton#ButtonLogin \"LOG IN\"", screen);
+        }
+    }
+}
