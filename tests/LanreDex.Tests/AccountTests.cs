@@ -11,9 +11,9 @@ namespace LanreDex.Tests
         {
             await using var app = await AppSession.StartAsync();
             Assert.Contains("Enter login and password", app.Do("tap ButtonLogin"));
-            app.Do("wait 1.1");
+            app.Do("wait 1.6");
             Assert.Contains("Invalid login or password", app.SignIn(password: "wrong"));
-            app.Do("wait 1.1");
+            app.Do("wait 1.6");
             var menu = app.SignIn(login: "0501234567");
             Assert.Contains("== MapPage", menu);
             Assert.Contains("\"500.00 UAH\"", menu);
@@ -34,8 +34,25 @@ namespace LanreDex.Tests
 
             var login = app.Do("wait 1.6", "tap GridExit", "answer Yes");
             Assert.Contains("== LoginPage", login);
-            app.Do("wait 1.1");
+            app.Do("wait 1.6");
             Assert.Contains("== MapPage", app.SignIn("ivan@example.com", "pass1234"));
+        }
+
+        [Fact]
+        public async Task SignUpWaitsForAnEmptyFieldAndAResetPasswordSignsIn()
+        {
+            await using var app = await AppSession.StartAsync();
+            var form = app.Do("tap LabelCheckIn", "type EntryEmail ivan@example.com", "type EntryPassword pass1234", "type EntryPasswordRepeat pass1234",
+                "type EntryLastName Koval", "pick PickerCountry Ukraine", "type EntryPhone 671112233", "pick checkLegal on");
+            Assert.Contains("Button#ButtonContinue \"SIGN UP\" (disabled)", form);
+            Assert.Contains("Button#ButtonContinue \"SIGN UP\"\n", app.Do("type EntryFirstName Ivan"));
+
+            app.Do("back", "wait 1.1", "tap LabelRestorePass", "type EmailEntry olena@example.com");
+            Assert.Contains("Email sent", app.Do("tap ButtonReset"));
+            var mail = await new System.Net.Http.HttpClient().GetStringAsync(app.Backend.Url + "/test/mail");
+            var password = System.Text.RegularExpressions.Regex.Match(mail, "\"Password\":\"([^\"]+)\"").Groups[1].Value;
+            app.Do("back", "wait 1.1");
+            Assert.Contains("== MapPage", app.SignIn(password: password));
         }
 
         [Fact]

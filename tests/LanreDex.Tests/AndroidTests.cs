@@ -1,0 +1,115 @@
+using System.Linq;
+using System.Threading.Tasks;
+using LanreDex.Helpers;
+using LanreDex.Models;
+using Norrivio.Chargers.BackendCommon;
+using SkiaSharp;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace LanreDex.Tests
+{
+    // The Android helpers, as MainActivity registers them, called on the phone's main loop.
+    public class AndroidTests
+    {
+        static T Get<T>() where T : class => DeviceScreen.Invoke(() => DependencyService.Get<T>());
+
+        [Fact]
+        public async Task TheCredentialsSavedBySignInComeBackAfterARestart()
+        {
+            await using var app = await AppSession.StartAsync();
+            app.SignIn();
+            app.Restart();
+            var login = DeviceScreen.Invoke(() => Get<ICredentialsManager>().Login);
+            var cookies = DeviceScreen.Invoke(() => Get<ICredentialsManager>().Cookies);
+            Assert.Equal("olena@example.com", login);
+            Assert.NotEqual(0, cookies.Count);
+        }
+
+        [Fact]
+        public async Task ACardAddedAndMadeMainIsReadBackAfterARestart()
+        {
+            await using var app = await AppSession.StartAsync();
+            var customer = new CustomerData { Email = "olena@example.com", Password = "secret123" };
+            var card = new Card { Number = "4111111111111111", ExpMonth = "12", ExpYear = "29" };
+            await DeviceScreen.Invoke(() => Get<ICardsManager>().AddCard(customer, card));
+            await DeviceScreen.Invoke(() => Get<ICardsManager>().SetMainCardNumber(customer, card.Number));
+
+            app.Restart();
+            var cards = await DeviceScreen.Invoke(() => Get<ICardsManager>().GetCards(customer));
+            Assert.Equal("12", Assert.Single(cards, c => c.Number == card.Number).ExpMonth);
+            Assert.Equal(card.Number, await DeviceScreen.Invoke(() => Get<ICardsManager>().GetMainCardNumber(customer)));
+            // Another password does not open the customer's cards.
+            customer.Password = "other";
+            Assert.Null(await DeviceScreen.Invoke(() => Get<ICardsManager>().GetCards(customer)));
+        }
+
+        [Fact]
+        public async Task AnAlertsAnswerReachesTheCaller()
+        {
+            await using var app = await AppSession.StartAsync();
+            var answer = DeviceScreen.Invoke(() => Get<IAlert>().Display("Card", "Which one?", "RFID", "PnC", "Cancel"));
+            var screen = app.Do("show");
+            Assert.Contains("Which one?", screen);
+            Assert.Contains("Cancel", screen);
+            app.Do("answer PnC");
+            Assert.Equal("PnC", await answer);
+        }
+
+        [Fact]
+        public async Task TheLogManagerWritesListsReadsAndDeletesAFile()
+        {
+            await using var app = await AppSession.StartAsync();
+            var log = Get<ILogManager>();
+            await DeviceScreen.Invoke(() => log.SaveTextAsync("api.log", "GET /stations", "list", isRequest: true));
+            await DeviceScreen.Invoke(() => log.SaveTextAsync("api.log", "timeout", isError: true));
+            Assert.Contains("api.log", await DeviceScreen.Invoke(() => log.GetFilesAsync()));
+            var text = await DeviceScreen.Invoke(() => log.LoadTextAsync("api.log"));
+            Assert.Contains("Type: Request (list)\n", text);
+            Assert.Contains("Type: Error\n", text);
+            Assert.True(text.IndexOf("GET /stations") < text.IndexOf("timeout"));
+
+            await DeviceScreen.Invoke(() => log.DeleteAsync("api.log"));
+            Assert.False(await DeviceScreen.Invoke(() => log.ExistsAsync("api.log")));
+        }
+
+        [Fact]
+        public async Task AnImageIsResizedWithinItsBoundsAndABadOneIsLeftAsItIs()
+        {
+            await using var app = await AppSession.StartAsync();
+            static byte[] Png(int width, int height)
+            {
+                using var bitmap = new SKBitmap(width, height);
+                bitmap.Erase(SKColors.Green);
+                return bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
+            }
+            var media = Get<IMediaService>();
+            using (var tall = SKBitmap.Decode(DeviceScreen.Invoke(() => media.ResizeImage(Png(100, 200), 50, 50))))
+            {
+                Assert.Equal((25, 50), (tall.Width, tall.Height));
+            }
+            using (var wide = SKBitmap.Decode(DeviceScreen.Invoke(() => media.ResizeImage(Png(300, 100), 60, 60))))
+            {
+                Assert.Equal((60, 20), (wide.Width, wide.Height));
+            }
+            var notAnImage = new byte[] { 1, 2, 3 };
+            Assert.Same(notAnImage, DeviceScreen.Invoke(() => media.ResizeImage(notAnImage, 50, 50)));
+            Assert.Empty(DeviceScreen.Invoke(() => media.ResizeImage("/nonexistent.png", 50, 50)));
+        }
+
+        [Fact]
+        public async Task AShortToastIsShortAndALongOneReplacesIt()
+        {
+            await using var app = await AppSession.StartAsync();
+            var toast = Get<IToast>();
+            DeviceScreen.Run(() => toast.ToastShort(null, "Saved"));
+            var shortToast = DeviceScreen.Toasts.Last();
+            Assert.Equal(("Saved", false), (shortToast.Text, shortToast.IsLong));
+
+            DeviceScreen.Run(() => toast.ToastLong(null, "Card removed"));
+            Assert.True(DeviceScreen.Toasts.Last().IsLong);
+            Assert.True(shortToast.Cancelled);
+        }
+    }
+}
