@@ -605,7 +605,8 @@ namespace LanreDex.Backend
                 overview.PriceItems.Add(new PriceItem
                 {
                     DaysOfWeek = condition?.DayOfWeek == null ? null : string.Join(", ", condition.DayOfWeek.Select(d => CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedDayNames[d])),
-                    Hours = condition?.BetweenHours,
+                    // A rule with no hours holds all day.
+                    Hours = condition?.BetweenHours ?? new HoursInterval(0, 24),
                     Price = Math.Round(price, 2).ToString("0.00", CultureInfo.InvariantCulture),
                     Exceptions = null
                 });

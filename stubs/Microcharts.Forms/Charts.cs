@@ -93,5 +93,10 @@ namespace Microcharts.Forms
                 SetValue(ChartProperty, value);
             }
         }
+
+        /// <summary>
+        /// What the chart would draw, as the phone shows it: each entry's label and value label.
+        /// </summary>
+        public string Text => Chart == null ? null : string.Join("; ", System.Linq.Enumerable.Select(Chart.Entries, e => e.Label + ": " + (e.ValueLabel ?? e.Value.ToString())));
     }
 }

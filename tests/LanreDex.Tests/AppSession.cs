@@ -22,6 +22,13 @@ namespace LanreDex.Tests
         public static async Task<AppSession> StartAsync()
         {
             var session = new AppSession { Backend = await Backend.StartAsync() };
+            // A new phone: no position yet, and none of an earlier test's stations or filter.
+            Plugin.Geolocator.CrossGeolocator.Current.CurrentPosition = null;
+            App.CurrentPosition = null;
+            App.AllStations.Clear();
+            App.FilterSettings = new Models.FilterSettings();
+            App.FilterSettings.Initialize();
+            Services.MapManager.GpsRange = 50000;
             session.Restart();
             return session;
         }
@@ -39,6 +46,8 @@ namespace LanreDex.Tests
                 }
             });
             App.ClearStaticProperties();
+            // A new process has no last tap, so the first tap after a restart is not taken for a double tap.
+            typeof(App).GetField("lastClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, DateTime.MinValue);
             Phone = Phone.Start(() => new MainActivity());
         }
 

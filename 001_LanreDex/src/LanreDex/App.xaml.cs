@@ -119,6 +119,8 @@ namespace LanreDex
             var credentials = DependencyService.Get<ICredentialsManager>();
             var cookies = credentials?.Login != null ? credentials.Cookies : credentials?.GuestCookies;
             DataManager = new DataManager(BackendUrl, cookies);
+            // The map's pin images are drawn over these markers.
+            await Station.InitializeMarkers();
             MainPage = new TransitionNavigationPage(new LoginPage(false));
             if (credentials?.Login == null)
             {
@@ -344,6 +346,11 @@ namespace LanreDex
             {
                 return;
             }
+            SetProperty("Language", language);
+            if (CustomerData != null)
+            {
+                CustomerData.Language = language.ToString();
+            }
             var culture = new CultureInfo(language.ToString());
             Resource.Culture = culture;
             Res.ChargingResource.Culture = culture;
@@ -544,6 +551,9 @@ namespace LanreDex
                     RaiseChargingSessionsUpdated();
                     if (!active)
                     {
+                        // The session's payment has settled: the balances come fresh.
+                        var customer = await DataManager.GetCustomerData();
+                        Device.BeginInvokeOnMainThread(() => CustomerData = customer);
                         break;
                     }
                     isGetFirst = true;

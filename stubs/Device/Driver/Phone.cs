@@ -90,6 +90,15 @@ namespace LanreDex.Headless
                     case "wait":
                         Wait(double.Parse(Arg(1), CultureInfo.InvariantCulture));
                         break;
+                    case "gps":
+                        Gps(string.Join(" ", words.Skip(1)));
+                        break;
+                    case "scan":
+                        Scan(string.Join(" ", words.Skip(1)));
+                        break;
+                    case "scroll":
+                        Scroll(Arg(1));
+                        break;
                     case "quit":
                         Quit();
                         return "quit";
@@ -106,7 +115,7 @@ namespace LanreDex.Headless
         }
 
         /// <summary>The commands; "type input TEXT" fills a pending prompt, whose accept button returns it.</summary>
-        public const string Usage = "show | tap NAME-or-TEXT | type NAME TEXT | pick NAME VALUE | back | answer BUTTON | wait SECONDS | quit";
+        public const string Usage = "show | tap NAME-or-TEXT | type NAME TEXT | pick NAME VALUE | back | answer BUTTON | wait SECONDS | gps LAT LON (or off) | scan TEXT | scroll NAME | quit";
 
         /// <summary>Taps the named or labelled view: a button, gesture, list row, toolbar item, tab or dialog button.</summary>
         public void Tap(string target)
@@ -219,6 +228,44 @@ namespace LanreDex.Headless
         public void Wait(double seconds)
         {
             Thread.Sleep(TimeSpan.FromSeconds(seconds));
+            Settle();
+        }
+
+        /// <summary>Sets the position the geolocator stand-in reports, or "off" for none.</summary>
+        public void Gps(string value)
+        {
+            var geolocator = System.Type.GetType("Plugin.Geolocator.CrossGeolocator, Plugin.Geolocator", true).GetProperty("Current").GetValue(null);
+            var parts = value.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            object position = value.Trim() == "off" ? null : Activator.CreateInstance(System.Type.GetType("Plugin.Geolocator.Abstractions.Position, Plugin.Geolocator", true),
+                double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
+            DeviceScreen.Run(() => geolocator.GetType().GetProperty("CurrentPosition").SetValue(geolocator, position));
+            Settle();
+        }
+
+        /// <summary>Scrolls the named ScrollView to its end (its Scrolled event fires).</summary>
+        public void Scroll(string name)
+        {
+            DeviceScreen.Run(() =>
+            {
+                var scroll = (ScrollView)Find(name, e => e is ScrollView);
+                ((IScrollViewController)scroll).SetScrolledPosition(0, Math.Max(0, scroll.ContentSize.Height - scroll.Height));
+            });
+            Settle();
+        }
+
+        /// <summary>The camera sees a QR code holding the text: the scanner view on screen reads it.</summary>
+        public void Scan(string text)
+        {
+            DeviceScreen.Run(() =>
+            {
+                Render();
+                var scanner = targets.Select(t => t.Element).FirstOrDefault(e => e.GetType().GetMethod("Scan", new[] { typeof(string) }) != null)
+                    ?? throw new InvalidOperationException("no scanner on screen");
+                if (!(bool)scanner.GetType().GetMethod("Scan", new[] { typeof(string) }).Invoke(scanner, new object[] { text }))
+                {
+                    throw new InvalidOperationException("the scanner is not scanning");
+                }
+            });
             Settle();
         }
 
@@ -336,6 +383,10 @@ namespace LanreDex.Headless
                     extraTaps[tab] = () => tabbed.CurrentPage = tab;
                 }
             }
+            if (page.BackgroundColor != Color.Default)
+            {
+                header.Append(" BackgroundColor " + page.BackgroundColor.ToHex());
+            }
             text.AppendLine(header.ToString());
             if (page is ContentPage content)
             {
@@ -357,6 +408,8 @@ namespace LanreDex.Headless
             bool tappable = view != null && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
             bool control = element is Button || element is ImageButton || element is InputView || element is Picker || element is DatePicker
                 || element is TimePicker || element is Switch || element is CheckBox || element is Slider || element is Stepper || element is RadioButton;
+            // A view with its own Clicked event (an animation) taps like a tappable view.
+            tappable = tappable || (view != null && !control && Clicked(view) != null);
             if (name != null || value != null || control || tappable)
             {
                 var line = new StringBuilder(new string(' ', depth * 2) + element.GetType().Name);
@@ -410,6 +463,10 @@ namespace LanreDex.Headless
                     }
                     break;
                 default:
+                    if (element.GetType().GetProperty("Pins")?.GetValue(element) is IEnumerable pins)
+                    {
+                        RenderPins(element, pins, depth, text);
+                    }
                     foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                     {
                         Walk(child, depth, text);
@@ -447,6 +504,22 @@ namespace LanreDex.Headless
                 }
             }
             Walk(list.Footer as View, depth, text);
+        }
+
+        /// <summary>A map's visible pins: what each stands for and its status (the colour of its ring); a tap clicks the pin.</summary>
+        private void RenderPins(Element map, IEnumerable pins, int depth, StringBuilder text)
+        {
+            object Get(object o, string property) => o?.GetType().GetProperty(property)?.GetValue(o);
+            foreach (var pin in pins.Cast<BindableObject>().Where(p => !Equals(Get(p, "IsVisible"), false)).ToList())
+            {
+                var context = pin.BindingContext;
+                string value = Get(pin, "Label") as string is string label && label != "" ? label : Get(context, "Name") as string ?? context?.GetType().Name;
+                var status = Get(context, "StationStatusView");
+                text.AppendLine($"{new string(' ', depth * 2)}- pin \"{OneLine(value)}\"{(status == null ? "" : $" ({status})")}");
+                var target = new Label();
+                AddTarget(target, null, value);
+                extraTaps[target] = () => map.GetType().GetMethod("SendPinClicked").Invoke(map, new object[] { pin });
+            }
         }
 
         private void RenderRow(Cell cell, int depth, StringBuilder text, Action tap)
@@ -492,6 +565,11 @@ namespace LanreDex.Headless
                 items.RemoveLogicalChild(views[stale]);
                 views.Remove(stale);
             }
+            if (items is CarouselView shown && source.Count > 0 && !source.Contains(shown.CurrentItem))
+            {
+                // As the Android renderer does once the items are laid out: the item at Position becomes the current one.
+                shown.CurrentItem = source[Math.Min(Math.Max(shown.Position, 0), source.Count - 1)];
+            }
             foreach (var item in source)
             {
                 if (!views.TryGetValue(item, out var view))
@@ -502,7 +580,8 @@ namespace LanreDex.Headless
                     items.AddLogicalChild(view);
                     views[item] = view;
                 }
-                text.AppendLine($"{new string(' ', depth * 2)}- item {source.IndexOf(item)}");
+                text.AppendLine($"{new string(' ', depth * 2)}- item {source.IndexOf(item)}{(items is CarouselView c && Equals(c.CurrentItem, item) ? " (current)" : "")}");
+                AddTarget(view, null, "item " + source.IndexOf(item));
                 extraTaps[view] = () => Select(items, item);
                 Walk(view, depth + 1, text);
             }
@@ -557,6 +636,10 @@ namespace LanreDex.Headless
                     case InputView input:
                         SetFocus(input, true);
                         return;
+                    case RefreshView refresh when x == element:
+                        // Pull to refresh.
+                        refresh.IsRefreshing = true;
+                        return;
                 }
                 var clicked = x.GetType().GetMethod("SendClicked", System.Type.EmptyTypes);
                 if (clicked != null)
@@ -588,8 +671,12 @@ namespace LanreDex.Headless
             var method = view.GestureRecognizers.OfType<TapGestureRecognizer>()
                 .Select(tap => (field?.GetValue(tap) as Delegate)?.GetInvocationList()[0].Method.Name)
                 .FirstOrDefault(m => m != null);
+            method = method ?? Clicked(view)?.GetInvocationList()[0].Method.Name;
             return method == null || method.StartsWith("<") ? null : method;
         }
+
+        private static Delegate Clicked(View view) =>
+            view.GetType().GetField("Clicked", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(view) as Delegate;
 
         private static bool SendTaps(IEnumerable<IGestureRecognizer> recognizers, View sender)
         {

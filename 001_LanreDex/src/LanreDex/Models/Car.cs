@@ -1,4 +1,5 @@
 using Norrivio.Chargers.BackendCommon;
+using Xamarin.Forms;
 
 namespace LanreDex.Models
 {
@@ -12,5 +13,12 @@ namespace LanreDex.Models
         /// The brand's picture, named after the brand.
         /// </summary>
         public string ImageUrl => Brand ?? string.Empty;
+        /// <summary>
+        /// The list row of the default car is drawn green, with the white remove icon.
+        /// </summary>
+        public bool IsMainWhiteCancel => Id == App.CustomerData?.DefaultCarId;
+        public bool IsMainCancel => !IsMainWhiteCancel;
+        public Color IsMainColor => IsMainWhiteCancel ? Color.FromHex("#41A250") : (Color)Application.Current.Resources["personalButtonBackground"];
+        public Color IsMainColorText => IsMainWhiteCancel ? Color.White : (Color)Application.Current.Resources["mainTextColor"];
     }
 }

@@ -7,14 +7,15 @@ namespace LanreDex.Models
     }
 
     /// <summary>
-    /// Native stations come from the backend, Other ones from map search.
+    /// Native stations come from the backend, Other ones from map search. The code names the
+    /// backend's stations also StationFromBackend (Station) and Charging (the map filter).
     /// </summary>
     public enum StationType
     {
         Native,
         Other,
-        StationFromBackend,
-        Charging
+        StationFromBackend = Native,
+        Charging = Native
     }
 
     /// <summary>

@@ -424,17 +424,19 @@ namespace LanreDex.Views
                     };
 
                     // The first card added becomes the main card. CardsManager is created here if
-                    // needed.
+                    // needed. The number is stored after AddCard, which makes the customer's card
+                    // account on the first card.
                     if (Card.MainCardNumber == string.Empty)
                     {
                         Card.MainCardNumber = card.Number;
 
                         if (App.CardsManager == null)
                             App.CardsManager = new CardsManager(App.CustomerData);
-                        App.CardsManager.MainCardNumber = Card.MainCardNumber;
                     }
                     App.Cards.Add(card);
                     await App.CardsManager.AddCard(card);
+                    if (Card.MainCardNumber == card.Number)
+                        App.CardsManager.MainCardNumber = Card.MainCardNumber;
                 }
                 else
                 {

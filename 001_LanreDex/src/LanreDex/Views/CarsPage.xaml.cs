@@ -369,6 +369,7 @@ namespace LanreDex.Views
                 if (await
                     App.RunTaskWithDelay(App.DataManager.RemoveCarData(carData), this.Navigation))
                 {
+                    App.CustomerData.Cars.RemoveAll(c => c.Id == carData.Id);
                     // A deleted default moves to the first remaining car. When no cars remain, the
                     // default is cleared to null instead.
                     if (App.CustomerData.DefaultCarId == carData.Id && App.CustomerData.Cars.Count > 0 &&

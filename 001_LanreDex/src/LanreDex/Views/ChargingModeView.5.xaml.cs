@@ -32,7 +32,7 @@ namespace LanreDex.Views
         {
             // The "Add" entry in the card list is a placeholder, not a real card, so choosing it
             // opens the card editor instead of starting anything.
-            if (currentItem.AboutCard == Res.MenuResource.Add)
+            if (currentItem?.AboutCard == Res.MenuResource.Add)
             {
                 await App.PushAsync(new CardsEditPage(null, null));
                 return false;

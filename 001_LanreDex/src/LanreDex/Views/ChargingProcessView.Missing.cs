@@ -78,13 +78,15 @@ namespace LanreDex.Views
         }
 
         /// <summary>
-        /// "Finish charging" (ButtonNext, and ButtonNextIdle in the idle layout) stops the session.
+        /// "Finish charging" (ButtonNext, and ButtonNextIdle in the idle layout) stops the session,
+        /// then reloads it so that ChargeTime sees it Finished and closes the page.
         /// </summary>
         private async void ButtonNext_Clicked(object sender, EventArgs e)
         {
             if (App.IsClickDelayed())
                 return;
             await App.RunTaskWithDelay(App.DataManager.StopChargingSession(chargingSessionData.Id), Navigation);
+            chargingSessionData = await App.RunTaskWithDelay(App.DataManager.GetChargingSession(chargingSessionData.Id), Navigation) ?? chargingSessionData;
         }
     }
 }

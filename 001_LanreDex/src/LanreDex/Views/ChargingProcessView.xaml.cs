@@ -61,7 +61,7 @@ namespace LanreDex.Views
 
         /// <summary>
         /// Besides the labels, this applies the theme, rebuilds ChargingSession from
-        /// chargingSessionData, sets the fast-charging flag and starts the ChargeTime loop.
+        /// chargingSessionData, sets the fast-charging flag and starts the ChargeTime loop and StartChargingTimer.
         /// OnAppearing calls it on every appearance, so each appearance creates a new
         /// CancellationTokenSource and a new loop.
         /// </summary>
@@ -160,6 +160,7 @@ namespace LanreDex.Views
             // The loop is not awaited. Its exceptions are not seen here, and it keeps running on
             // the thread pool.
             Task.Run(ChargeTime, chargeTimerCancelSource.Token).Forget();
+            Task.Run(StartChargingTimer, chargeTimerCancelSource.Token).Forget();
         }
 
 

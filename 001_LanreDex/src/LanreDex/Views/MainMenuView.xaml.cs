@@ -132,6 +132,8 @@ namespace LanreDex.Views
             }
             else
             {
+                // A signed-in customer follows the stations as a guest does.
+                App.RestartLPForAllStations();
                 Grid.SetRow(GridProfile, 0);
                 Grid.SetRow(GridAStatistics, 1);
                 Grid.SetRow(GridMap, 2);

@@ -331,6 +331,21 @@ namespace LanreDex.Views
 
         async Task UpdateClusters(bool isRedraw)
         {
+            // One update at a time, or redraws running side by side each add the same pins. The
+            // wait runs on a pool thread so the UI thread is not blocked.
+            await Task.Run(() => updateClustersEvent.WaitOne());
+            try
+            {
+                await UpdateClustersOnce(isRedraw);
+            }
+            finally
+            {
+                updateClustersEvent.Set();
+            }
+        }
+
+        async Task UpdateClustersOnce(bool isRedraw)
+        {
             try
             {
                 Station operatedStation = null;

@@ -426,6 +426,9 @@ namespace LanreDex.Views
               }
             }
 
+            // The pins come from App.AllStations, which the first visit may find not yet loaded.
+            await App.GetAllStations();
+
             // Filter settings may have changed while the page was hidden, so existing pins are
             // re-filtered on every appearance.
             foreach (Station station in stations.Values)
@@ -628,7 +631,8 @@ namespace LanreDex.Views
 
           else
           {
-            Services.MapManager.GpsEnabled = false;
+            // Reached with GPS already on, or with no location permission.
+            Services.MapManager.GpsEnabled = App.IsLocationPermissionExists;
           }
         }
 

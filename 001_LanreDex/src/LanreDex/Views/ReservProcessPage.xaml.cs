@@ -43,6 +43,7 @@ namespace LanreDex.Views {
 			// A new source is needed on each appearance because OnDisappearing cancels the
 			// previous one.
 			cancelTimer = new CancellationTokenSource();
+			RunReservationTimer().Forget();
 			await StartTimer();
 			base.OnAppearing();
 		}

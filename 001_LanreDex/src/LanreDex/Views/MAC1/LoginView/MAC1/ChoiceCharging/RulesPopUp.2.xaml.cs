@@ -137,7 +137,8 @@ namespace LanreDex.Views.MAC1.LoginView.MAC1.ChoiceCharging
 				HasUnevenRows = true,
 				Margin = new Thickness(5, 5, 5, 0),
 				SeparatorVisibility = SeparatorVisibility.None,
-				ItemTemplate = (DataTemplate)this.Resources["RuleItem"]
+				// The rows are RuleItems, which .3's template binds.
+				ItemTemplate = CreateRuleItemTemplate()
 			};
 			ListViewItem.SetDynamicResource(BackgroundColorProperty, "mainBackgroundColor");
 			rules.Children.Add(ListViewItem);

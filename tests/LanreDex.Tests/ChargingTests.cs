@@ -1,0 +1,172 @@
+using System.Globalization;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using LanreDex.Services;
+using Norrivio.Chargers.FrontendCommon;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace LanreDex.Tests
+{
+    // Charging on the phone: start by kWh or by time, watch, finish, reserve, quick start, active sessions, card checkout.
+    public class ChargingTests
+    {
+        static async Task<AppSession> SignedInAsync()
+        {
+            var app = await AppSession.StartAsync();
+            // The session and reservation pages poll for as long as they are shown: the phone need not wait 10 s for them to settle.
+            app.Phone.IdleTimeoutMs = 3000;
+            app.Do("gps 49.233 28.468");
+            app.SignIn();
+            return app;
+        }
+
+        // The station page, opened as a user does without the map: the QR scanner reads the station's code.
+        static string OpenStation(AppSession app, int id)
+        {
+            app.Do("wait 1.6", "tap MenuIcon_Clicked", "tap GridQR");
+            return Scan(app, id);
+        }
+
+        static string Scan(AppSession app, int id) => app.Do($"scan https://stations.example/karta_zapravok?stationId={id}", "wait 1.6");
+
+        static double Value(string screen, string label) =>
+            double.Parse(Regex.Match(screen, label + " \"([0-9.]+)\"").Groups[1].Value, CultureInfo.InvariantCulture);
+
+        [Fact]
+        public async Task ByKwhFromTheMainAccountGrowsWithTimeAndFinishChargingEndsItAndChargesTheAccount()
+        {
+            await using var app = await SignedInAsync();
+            OpenStation(app, 1);
+            var started = app.Do("tap buttonStartCharge", "tap KWChargers", "type EntryKW 5", "wait 1.6", "tap ButtonNext");
+            Assert.Contains("== ChargingProcessView", started);
+            Assert.Contains("\"з 5.00 kWh\"", started);
+
+            await app.Backend.Test("/test/clock?seconds=300");
+            var later = app.Do("wait 4");
+            Assert.InRange(Value(later, "Label#LabelPassed"), 1.5, 5);
+            Assert.True(Value(later, "Label#LabelPayments") > 10);
+
+            Assert.Contains("== ChargingModeView", app.Do("wait 1.6", "tap ButtonNext", "wait 1"));
+            app.Restart();
+            Assert.InRange(Value(app.Do("tap MenuIcon_Clicked"), "Label#MainAcc"), 457.5, 490);
+        }
+
+        [Fact]
+        public async Task ByTimeOnAFreePortAsksForTheTimeFirstThenCountsItDown()
+        {
+            await using var app = await SignedInAsync();
+            OpenStation(app, 2);
+            app.Do("tap B2", "back");
+            Scan(app, 2);
+            var mode = app.Do("tap buttonStartCharge", "tap TimeChargers");
+            Assert.Contains("Label#LabelPrice \"Free\"", mode);
+            Assert.Contains("[toast] Minutes not specified", app.Do("wait 1.6", "tap ButtonNextGuest"));
+
+            var running = app.Do("type EntryMinutes 30", "wait 1.6", "tap ButtonNextGuest", "wait 1");
+            Assert.Contains("== ChargingProcessView", running);
+            Assert.Matches("Label#TimeCharg \"00:(29:[0-9]{2}|30:00)\"", running);
+        }
+
+        [Fact]
+        public async Task ZeroKwhAndAReservationOverAnHourShowTheirChecks()
+        {
+            await using var app = await SignedInAsync();
+            OpenStation(app, 1);
+            var zero = app.Do("tap buttonStartCharge", "tap KWChargers", "type EntryKW 0", "wait 1.6", "tap ButtonNext");
+            Assert.Contains("[toast] Amount of kWh not specified", zero);
+            Assert.Contains("== ChargingModeView", zero);
+
+            app.Do("back");
+            Scan(app, 1);
+            Assert.Contains("[toast] This connector cannot be reserved", app.Do("tap ButtonReserv", "type EntryHours 2"));
+        }
+
+        [Fact]
+        public async Task AReservationCountsDownAndCancellingItFreesTheConnector()
+        {
+            await using var app = await SignedInAsync();
+            OpenStation(app, 1);
+            var reserved = app.Do("tap ButtonReserv", "type EntryMinutes 30", "wait 1.6", "tap ButtonNext", "wait 1");
+            Assert.Contains("== ReservProcessPage", reserved);
+            Assert.Matches("Label#LabelLeftValue \"00:(29:[0-9]{2}|30:00)\"", reserved);
+            var left = Regex.Match(app.Do("wait 2"), "LabelLeftValue \"([0-9:]+)\"").Groups[1].Value;
+            Assert.True(string.CompareOrdinal(left, Regex.Match(reserved, "LabelLeftValue \"([0-9:]+)\"").Groups[1].Value) < 0);
+
+            app.Do("wait 1.6", "tap ButtonStop", "answer Yes", "wait 1");
+            Assert.Contains("No Active Sessions", app.Do("wait 1.6", "tap ButtonBack_Tapped", "wait 1"));
+            app.Do("wait 1.6", "tap MenuGrid", "wait 1.6", "tap GridQR");
+            Assert.Contains("Label#PortStatus \"Available\"", Scan(app, 1));
+        }
+
+        [Fact]
+        public async Task AReservationSwitchesToChargingOnTheSameConnector()
+        {
+            await using var app = await SignedInAsync();
+            OpenStation(app, 1);
+            app.Do("tap ButtonReserv", "type EntryMinutes 30", "wait 1.6", "tap ButtonNext", "wait 1.6");
+            var mode = app.Do("tap ButtonNext", "wait 1");
+            Assert.Contains("== ChargingModeView", mode);
+            var charging = app.Do("tap KWChargers", "type EntryKW 5", "wait 1.6", "tap ButtonNext", "answer Yes", "wait 1");
+            Assert.Contains("== ChargingProcessView", charging);
+            Assert.Contains("Label#StatusStr \"Charging in progress\"", charging);
+        }
+
+        [Fact]
+        public async Task QuickStartOnTheStationCardRunsASessionThatActiveSessionsListsAndOpens()
+        {
+            await using var app = await SignedInAsync();
+            OpenStation(app, 1);
+            app.Do("tap QuickStart", "answer A1 - Type2 - 22 kW", "wait 1");
+            var list = app.Do("back", "tap MenuGrid", "wait 1.6", "tap GridActivSession", "wait 1");
+            Assert.Contains("== ActiveSessionsPage", list);
+            Assert.Contains("Label#StatusPort \"Charging in progress\"", list);
+            var session = app.Do("wait 1.6", "tap Vinnytsia Centre");
+            Assert.Contains("== ChargingProcessView", session);
+            Assert.Contains("\"з 500 UAH\"", session);
+        }
+
+        [Fact]
+        public async Task ALiqPayCardPaymentOpensTheCheckoutAndTheUnpaidSessionIsStopped()
+        {
+            await using var app = await SignedInAsync();
+            OpenStation(app, 1);
+            app.Do("tap buttonStartCharge", "tap KWChargers", "type EntryKW 5", "tap item 3", "wait 1.6");
+            var output = new StringWriter();
+            DeviceScreen.Output = output;
+            string waiting;
+            try
+            {
+                waiting = app.Do("tap ButtonNext");
+            }
+            finally
+            {
+                DeviceScreen.Output = System.Console.Out;
+            }
+            Assert.Contains("open: https://www.liqpay.ua/api/3/checkout?data=", output.ToString());
+            Assert.Contains("Label#StatusStr \"Waiting for payment\"", waiting);
+
+            app.Do("wait 1.6", "tap ButtonNext", "wait 1");
+            var menu = app.Do("back", "back", "tap MenuGrid", "wait 1.6", "tap GridActivSession", "wait 1");
+            Assert.Contains("No Active Sessions", menu);
+            Assert.Contains("Label#MainAcc \"500.00\"", app.Do("tap MenuGrid"));
+        }
+
+        [Fact]
+        public async Task OcppManagerStartsReadsMeterValuesAndStopsTheCharger()
+        {
+            await using var backend = await Backend.StartAsync();
+            var charger = new OCPPManager(new RestService(backend.Url));
+            Assert.Contains("\"status\":\"Available\"", await charger.GetMeterValues());
+            await charger.StartTransaction(1);
+            await backend.Test("/test/clock?seconds=600");
+            var values = await charger.GetMeterValues();
+            Assert.Contains("\"status\":\"Charging\"", values);
+            Assert.Matches("\"energy\":3\\.[0-9]+", values);
+
+            await charger.StopTransaction();
+            Assert.Contains("\"status\":\"Finished\"", await charger.GetMeterValues());
+        }
+    }
+}
