@@ -66,6 +66,25 @@ namespace LanreDex.Tests
             return screen;
         }
 
+        // What the phone prints beside the screen: "dial: …", "open: …".
+        public static string Printed(Action act)
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            DeviceScreen.Output = output;
+            try
+            {
+                act();
+            }
+            finally
+            {
+                Console.SetOut(console);
+                DeviceScreen.Output = console;
+            }
+            return output.ToString();
+        }
+
         public string SignIn(string login = "olena@example.com", string password = "secret123") =>
             Do($"type EntryLogin {login}", $"type EntryPassword {password}", "tap ButtonLogin");
 

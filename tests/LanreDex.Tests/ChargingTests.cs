@@ -1,10 +1,8 @@
 using System.Globalization;
-using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using LanreDex.Services;
 using Norrivio.Chargers.FrontendCommon;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace LanreDex.Tests
@@ -133,18 +131,9 @@ namespace LanreDex.Tests
             await using var app = await SignedInAsync();
             OpenStation(app, 1);
             app.Do("tap buttonStartCharge", "tap KWChargers", "type EntryKW 5", "tap item 3", "wait 1.6");
-            var output = new StringWriter();
-            DeviceScreen.Output = output;
-            string waiting;
-            try
-            {
-                waiting = app.Do("tap ButtonNext");
-            }
-            finally
-            {
-                DeviceScreen.Output = System.Console.Out;
-            }
-            Assert.Contains("open: https://www.liqpay.ua/api/3/checkout?data=", output.ToString());
+            string waiting = null;
+            var printed = AppSession.Printed(() => waiting = app.Do("tap ButtonNext"));
+            Assert.Contains("open: https://www.liqpay.ua/api/3/checkout?data=", printed);
             Assert.Contains("Label#StatusStr \"Waiting for payment\"", waiting);
 
             app.Do("wait 1.6", "tap ButtonNext", "wait 1");

@@ -1,10 +1,8 @@
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Norrivio.Chargers.BackendCommon;
 using Norrivio.Chargers.FrontendCommon;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace LanreDex.Tests
@@ -43,17 +41,8 @@ namespace LanreDex.Tests
             Assert.Contains("== RefillPage", page);
             Assert.Contains("[toast] Desired amount", app.Do("tap ButtonNext"));
 
-            var output = new StringWriter();
-            DeviceScreen.Output = output;
-            try
-            {
-                page = app.Do("type EntryMoney 100", "tap \"item 1\"", "tap ButtonNext");
-            }
-            finally
-            {
-                DeviceScreen.Output = System.Console.Out;
-            }
-            Assert.Contains("open: https://www.liqpay.ua/api/3/checkout?data=", output.ToString());
+            var printed = AppSession.Printed(() => page = app.Do("type EntryMoney 100", "tap \"item 1\"", "tap ButtonNext"));
+            Assert.Contains("open: https://www.liqpay.ua/api/3/checkout?data=", printed);
             Assert.Contains("Label#LabelMainTotalAmount \"500.00\"", page);
             var customer = await (await Olena(app)).GetCustomerData();
             Assert.Equal(500, customer.Accounts.Single(a => a.AccountType == "Main").AvailableAmount);

@@ -12,8 +12,6 @@ namespace LanreDex.Tests
 
         static string OpenProfile(AppSession app, params string[] then)
         {
-            // A tap within 0.5 s of the last one (the previous test's) is ignored.
-            app.Do("gps off", "wait 0.6");
             app.SignIn();
             app.Do("answer No", "tap MenuIcon_Clicked", "wait 1.1", "tap GridProfile", "wait 1.1");
             return app.Do(then);
@@ -22,7 +20,6 @@ namespace LanreDex.Tests
         // The RFID form measures the distance to the stations, so the phone needs a position first: GPS on and a map search.
         static string OpenRfidsWithGps(AppSession app)
         {
-            app.Do("gps off", "wait 0.6");
             app.SignIn();
             app.Do("gps 49.2330 28.4680", "answer Yes", "type SearchFuel Vinn", "wait 1", "tap MenuIcon_Clicked", "wait 1.1", "tap GridProfile", "wait 1.1");
             return app.Do("tap RfidsLabel", "tap ButtonCreateRfid_Clicked", "answer RFID");
@@ -117,51 +114,37 @@ namespace LanreDex.Tests
         public async Task AnRfidAddedByValueIsBlockedUnblockedAndDeleted()
         {
             await using var app = await AppSession.StartAsync();
-            try
-            {
-                OpenRfidsWithGps(app);
-                var cards = app.Do("tap ButtonAddManually", "type EntryValue 0A0B0C0D0E", "type EntryComment Garage", "tap ButtonNext");
-                Assert.Contains("Card added", cards);
-                Assert.Contains("\"0A0B0C0D0E\"", cards);
+            OpenRfidsWithGps(app);
+            var cards = app.Do("tap ButtonAddManually", "type EntryValue 0A0B0C0D0E", "type EntryComment Garage", "tap ButtonNext");
+            Assert.Contains("Card added", cards);
+            Assert.Contains("\"0A0B0C0D0E\"", cards);
 
-                // The newest card comes first.
-                Assert.Contains("RFID card disabled", app.Do("tap on"));
-                Assert.Contains("RFID card enabled", app.Do("tap off"));
-                Assert.Contains("Delete RFID card?", app.Do("tap removeGridSecond"));
-                cards = app.Do("answer Yes");
-                Assert.DoesNotContain("0A0B0C0D0E", cards);
-                Assert.Contains("\"04A1B2C3D4\"", cards);
-            }
-            finally
-            {
-                app.Do("gps off");
-            }
+            // The newest card comes first.
+            Assert.Contains("RFID card disabled", app.Do("tap on"));
+            Assert.Contains("RFID card enabled", app.Do("tap off"));
+            Assert.Contains("Delete RFID card?", app.Do("tap removeGridSecond"));
+            cards = app.Do("answer Yes");
+            Assert.DoesNotContain("0A0B0C0D0E", cards);
+            Assert.Contains("\"04A1B2C3D4\"", cards);
         }
 
         [Fact]
         public async Task AnRfidIsReadAtTheStationWhoseQrCodeIsScanned()
         {
             await using var app = await AppSession.StartAsync();
-            try
-            {
-                await app.Backend.Test("/test/rfid/11?value=CAFE0001");
-                OpenRfidsWithGps(app);
-                // A code that is not a station's is refused and leads back to the cards.
-                var refused = app.Do("tap ButtonStartScan", "scan https://example.org/other");
-                Assert.Contains("Scan error", refused);
-                Assert.Contains("== RfidsCardPage", app.Do("answer OK"));
+            await app.Backend.Test("/test/rfid/11?value=CAFE0001");
+            OpenRfidsWithGps(app);
+            // A code that is not a station's is refused and leads back to the cards.
+            var refused = app.Do("tap ButtonStartScan", "scan https://example.org/other");
+            Assert.Contains("Scan error", refused);
+            Assert.Contains("== RfidsCardPage", app.Do("answer OK"));
 
-                var form = app.Do("tap ButtonCreateRfid_Clicked", "answer RFID", "tap ButtonStartScan", "scan " + Station1Qr);
-                Assert.Contains("Label#ChoosenStation \"Vinnytsia Centre\"", form);
-                Assert.Contains("Entry#EntryValue \"CAFE0001\"", form);
-                var cards = app.Do("type EntryComment \"Charger card\"", "tap ButtonNext");
-                Assert.Contains("Card added", cards);
-                Assert.Contains("\"CAFE0001\"", cards);
-            }
-            finally
-            {
-                app.Do("gps off");
-            }
+            var form = app.Do("tap ButtonCreateRfid_Clicked", "answer RFID", "tap ButtonStartScan", "scan " + Station1Qr);
+            Assert.Contains("Label#ChoosenStation \"Vinnytsia Centre\"", form);
+            Assert.Contains("Entry#EntryValue \"CAFE0001\"", form);
+            var cards = app.Do("type EntryComment \"Charger card\"", "tap ButtonNext");
+            Assert.Contains("Card added", cards);
+            Assert.Contains("\"CAFE0001\"", cards);
         }
 
         [Fact]

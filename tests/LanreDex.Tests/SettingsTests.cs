@@ -1,46 +1,19 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Plugin.Geolocator;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace LanreDex.Tests
 {
     // Settings, feedback and support, information pages and the login page's language, tapped on the phone.
-    public class SettingsTests : IDisposable
+    public class SettingsTests
     {
-        // The phone's position outlives a session: each test starts and ends without one.
-        public SettingsTests() => CrossGeolocator.Current.CurrentPosition = null;
-
-        public void Dispose() => CrossGeolocator.Current.CurrentPosition = null;
-
         const string Here = "gps 49.2328 28.4681"; // at station 1; station 3 is 1.8 km away, station 2 2.7 km
 
         static string[] SignedInSettings => new[] { "tap MenuIcon_Clicked", "wait 1.6", "tap GridSettings" };
 
         static Task<string> Get(AppSession app, string path) => new HttpClient().GetStringAsync(app.Backend.Url + path);
-
-        // What the phone prints beside the screen: "dial: …", "open: …".
-        static string Printed(Action act)
-        {
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            DeviceScreen.Output = output;
-            try
-            {
-                act();
-            }
-            finally
-            {
-                Console.SetOut(console);
-                DeviceScreen.Output = console;
-            }
-            return output.ToString();
-        }
 
         [Fact]
         public async Task TheThemeRecoloursThePageAndStaysAfterARestart()
@@ -123,7 +96,7 @@ namespace LanreDex.Tests
             app.Do(Here);
             app.SignIn();
             app.Do("tap MenuIcon_Clicked", "wait 1.6", "tap GridProfile", "wait 1.6", "tap Support");
-            var dialled = Printed(() => app.Do("tap PhoneSupport", "tap SalesPhone1", "tap SalesPhone2"));
+            var dialled = AppSession.Printed(() => app.Do("tap PhoneSupport", "tap SalesPhone1", "tap SalesPhone2"));
             Assert.Contains("dial: 0 800 000 004\n", dialled);
             Assert.Contains("dial: +38 (000) 000 00 05\n", dialled);
             Assert.Contains("dial: +38 (000) 000 00 06\n", dialled);
@@ -138,7 +111,7 @@ namespace LanreDex.Tests
             await using var app = await AppSession.StartAsync();
             app.Do("tap ButtonGuest", "answer No", "tap MenuIcon_Clicked", "wait 1.6");
             Assert.Contains("== NorriViopanyPopUp", app.Do("tap CellLogo_Tapped"));
-            var printed = Printed(() => app.Do("tap Phone", "tap Link", "tap PhoneSk", "tap LinkSk"));
+            var printed = AppSession.Printed(() => app.Do("tap Phone", "tap Link", "tap PhoneSk", "tap LinkSk"));
             Assert.Equal("dial: 0 800 000 001\nopen: https://chargers-ua.example/\ndial: +421 900 000 001\nopen: https://chargers-sk.example/\n", printed);
             Assert.DoesNotContain("NorriViopanyPopUp", app.Do("tap ButtonEnd"));
         }

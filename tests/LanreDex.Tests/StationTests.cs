@@ -1,17 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Threading.Tasks;
 using LanreDex.Models;
 using LanreDex.Views;
 using Norrivio.Chargers.BackendCommon;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace LanreDex.Tests
 {
     // The map, search, nearest list, filter, station page, route, favourites and QR scanner, used on the phone.
-    public class StationTests : IDisposable
+    public class StationTests
     {
         const string AtCentre = "gps 49.2330 28.4680"; // by station 1; station 3 is 1.7 km away, station 2 2.7 km
         const string AtMall = "gps 49.2339 28.4303"; // at station 2
@@ -33,38 +31,10 @@ namespace LanreDex.Tests
             return app;
         }
 
-        // What the phone prints beside the screen ("open: …").
-        static string Printed(Action act)
-        {
-            var output = new StringWriter();
-            var screen = DeviceScreen.Output;
-            DeviceScreen.Output = output;
-            try
-            {
-                act();
-            }
-            finally
-            {
-                DeviceScreen.Output = screen;
-            }
-            return output.ToString();
-        }
-
         static void ResetFilter()
         {
             App.FilterSettings = new FilterSettings();
             App.FilterSettings.Initialize();
-        }
-
-        // The phone's GPS, the app's stations and filter live as long as the process here; each test starts without them.
-        public StationTests() => Dispose();
-
-        public void Dispose()
-        {
-            Plugin.Geolocator.CrossGeolocator.Current.CurrentPosition = null;
-            App.CurrentPosition = null;
-            App.AllStations.Clear();
-            ResetFilter();
         }
 
         [Fact]
@@ -141,7 +111,7 @@ namespace LanreDex.Tests
         {
             await using var app = await SignedInAsync();
             app.Do("tap Vinnytsia Centre", "tap NativeStationInfoView", "wait 1.6");
-            Assert.Contains("open: http://maps.google.com/maps?daddr=49.2328,28.4681&dirflg=d", Printed(() => app.Do("tap Route")));
+            Assert.Contains("open: http://maps.google.com/maps?daddr=49.2328,28.4681&dirflg=d", AppSession.Printed(() => app.Do("tap Route")));
         }
 
         [Fact]
