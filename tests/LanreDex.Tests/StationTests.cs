@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using LanreDex.Models;
 using LanreDex.Views;
@@ -22,10 +23,17 @@ namespace LanreDex.Tests
                 await app.Backend.Test($"/test/ports/{occupiedPort}/status?value=Occupied");
             }
             app.Do(gps, "wait 1.1");
-            // As a user does, wait for the map to draw its pins (the first drawing loads the pin images).
+            // As a user does, wait until the map has drawn its pins (the first drawing loads the pin images).
             var screen = app.SignIn();
-            for (int i = 0; i < 40 && !screen.Contains("- pin "); i++)
+            int pins = -1;
+            for (int i = 0; i < 40; i++)
             {
+                int drawn = Regex.Matches(screen, "- pin ").Count;
+                if (drawn > 0 && drawn == pins)
+                {
+                    break;
+                }
+                pins = drawn;
                 screen = app.Do("wait 0.25");
             }
             return app;
