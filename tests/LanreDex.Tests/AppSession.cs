@@ -66,6 +66,17 @@ namespace LanreDex.Tests
             return screen;
         }
 
+        /// <summary>Runs the commands, then waits up to ten seconds for the screen to show the text.</summary>
+        public string DoUntil(string text, params string[] commands)
+        {
+            var screen = Do(commands);
+            for (int i = 0; i < 40 && !screen.Contains(text); i++)
+            {
+                screen = Do("wait 0.25");
+            }
+            return screen;
+        }
+
         // What the phone prints beside the screen: "dial: …", "open: …".
         public static string Printed(Action act)
         {

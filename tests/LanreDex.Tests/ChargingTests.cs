@@ -2,6 +2,7 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using LanreDex.Services;
+using Norrivio.Chargers.BackendCommon;
 using Norrivio.Chargers.FrontendCommon;
 using Xunit;
 
@@ -123,6 +124,26 @@ namespace LanreDex.Tests
             var session = app.Do("wait 1.6", "tap Vinnytsia Centre");
             Assert.Contains("== ChargingProcessView", session);
             Assert.Contains("\"з 500 UAH\"", session);
+        }
+
+        [Fact]
+        public async Task RepeatLastSessionOnTheStationCardStartsTheLastChargeOfThatStationAgain()
+        {
+            await using var app = await AppSession.StartAsync();
+            app.Phone.IdleTimeoutMs = 3000;
+            var olena = new DataManager(app.Backend.Url);
+            Assert.True(await olena.LogIn("olena@example.com", "secret123", null, string.Empty));
+            var last = await olena.StartChargingSession(11, FrontEndEnum.Xamarin, "test", null, 1, 1, null, null, 7, PaymentServiceEnum.Account, string.Empty);
+            await olena.StopChargingSession(last.ChargingSessionId);
+            app.Do("gps 49.233 28.468", "wait 1.1");
+            app.SignIn();
+            app.DoUntil("pin \"River Park\"", "wait 0.25");
+
+            Assert.Contains("Grid#repeatSessionButton", app.Do("tap Vinnytsia Centre", "wait 1.6"));
+            Assert.Contains("[actionsheet] Repeat the last session on 7 kW ?", app.Do("tap StartingLastSession"));
+            var running = app.Do("wait 1.6", "answer Yes", "wait 1");
+            Assert.Contains("== ChargingProcessView", running);
+            Assert.Contains("\"з 7.00 kWh\"", running);
         }
 
         [Fact]

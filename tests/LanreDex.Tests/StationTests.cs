@@ -62,13 +62,14 @@ namespace LanreDex.Tests
         public async Task ASearchByPartOfANameFindsTheStationOnTheMapAndInTheNearestList()
         {
             await using var app = await SignedInAsync();
-            Assert.Contains("\"Station Not Found\"", app.Do("type SearchFuel zzz", "wait 1"));
-            var hints = app.Do("type SearchFuel mall", "wait 1");
-            Assert.Contains("Label \"Vinnytsia Mall\\nUA Vinnytsia Oblast Vinnytsia Keletska St 57\" [tap]", hints);
+            Assert.Contains("\"Station Not Found\"", app.DoUntil("\"Station Not Found\"", "type SearchFuel zzz"));
+            const string mallHint = "Label \"Vinnytsia Mall\\nUA Vinnytsia Oblast Vinnytsia Keletska St 57\" [tap]";
+            var hints = app.DoUntil(mallHint, "type SearchFuel mall");
+            Assert.Contains(mallHint, hints);
             Assert.DoesNotContain("River Park\\n", hints);
             Assert.Contains("Label#StationName \"Vinnytsia Mall\"", app.Do("tap Keletska"));
 
-            var list = app.Do("tap List_Clicked", "type SearchFuel river", "wait 0.5");
+            var list = app.DoUntil("Label \"River Park\"", "tap List_Clicked", "type SearchFuel river");
             Assert.Contains("Label \"River Park\"", list);
             Assert.DoesNotContain("Label \"Vinnytsia Centre\"", list);
         }

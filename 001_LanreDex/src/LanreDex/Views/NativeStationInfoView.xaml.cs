@@ -183,6 +183,8 @@ namespace LanreDex.Views
                 CircleGrid.Children.Add(PortCircle);
             }
             IsVisisbleQuickStart(ports);
+            FindLastSession(ports);
+            repeatSessionButton.IsVisible = ports.Exists(p => p.Id == lastChargingSession.Port?.Id);
         }
 
         void IsVisisbleQuickStart(List<PortData> ports)
