@@ -96,6 +96,14 @@ namespace LanreDex.Tests
             return output.ToString();
         }
 
+        /// <summary>The seeded customer signed in to the backend from another phone.</summary>
+        public async Task<Norrivio.Chargers.FrontendCommon.DataManager> OlenaOnAnotherPhone()
+        {
+            var olena = new Norrivio.Chargers.FrontendCommon.DataManager(Backend.Url);
+            Xunit.Assert.True(await olena.LogIn("olena@example.com", "secret123", null, string.Empty));
+            return olena;
+        }
+
         public string SignIn(string login = "olena@example.com", string password = "secret123") =>
             Do($"type EntryLogin {login}", $"type EntryPassword {password}", "tap ButtonLogin");
 

@@ -131,8 +131,7 @@ namespace LanreDex.Tests
         {
             await using var app = await AppSession.StartAsync();
             app.Phone.IdleTimeoutMs = 3000;
-            var olena = new DataManager(app.Backend.Url);
-            Assert.True(await olena.LogIn("olena@example.com", "secret123", null, string.Empty));
+            var olena = await app.OlenaOnAnotherPhone();
             var last = await olena.StartChargingSession(11, FrontEndEnum.Xamarin, "test", null, 1, 1, null, null, 7, PaymentServiceEnum.Account, string.Empty);
             await olena.StopChargingSession(last.ChargingSessionId);
             app.Do("gps 49.233 28.468", "wait 1.1");

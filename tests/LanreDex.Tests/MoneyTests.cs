@@ -12,13 +12,6 @@ namespace LanreDex.Tests
     {
         const string Menu = "tap MenuIcon_Clicked";
 
-        static async Task<DataManager> Olena(AppSession app)
-        {
-            var olena = new DataManager(app.Backend.Url);
-            Assert.True(await olena.LogIn("olena@example.com", "secret123", null, string.Empty));
-            return olena;
-        }
-
         /// <summary>Two finished charges of the seeded customer, on ports 11 and 12, 5 min each.</summary>
         static async Task TwoFinishedSessions(AppSession app, DataManager olena)
         {
@@ -44,7 +37,7 @@ namespace LanreDex.Tests
             var printed = AppSession.Printed(() => page = app.Do("type EntryMoney 100", "tap \"item 1\"", "tap ButtonNext"));
             Assert.Contains("open: https://www.liqpay.ua/api/3/checkout?data=", printed);
             Assert.Contains("Label#LabelMainTotalAmount \"500.00\"", page);
-            var customer = await (await Olena(app)).GetCustomerData();
+            var customer = await (await app.OlenaOnAnotherPhone()).GetCustomerData();
             Assert.Equal(500, customer.Accounts.Single(a => a.AccountType == "Main").AvailableAmount);
         }
 
@@ -84,7 +77,7 @@ namespace LanreDex.Tests
         {
             await using var app = await AppSession.StartAsync();
             app.SignIn();
-            var olena = await Olena(app);
+            var olena = await app.OlenaOnAnotherPhone();
             string before = (await olena.GetCustomerData()).Settings;
             var cards = app.Do("answer No", Menu, "wait 0.6", "tap GridProfile", "wait 0.6", "tap LabelMyCards");
             Assert.Contains("Picker#PickerRefundMethod \"Virtual account\"", cards);
@@ -103,7 +96,7 @@ namespace LanreDex.Tests
         public async Task PaymentHistoryListsTheAccountPaymentsAndPagesInMoreOnScroll()
         {
             await using var app = await AppSession.StartAsync();
-            var olena = await Olena(app);
+            var olena = await app.OlenaOnAnotherPhone();
             await TwoFinishedSessions(app, olena);
             for (int i = 0; i < 20; i++)
             {
@@ -124,7 +117,7 @@ namespace LanreDex.Tests
         public async Task HistoryAndTheChartShowTwoFinishedSessionsAndARangeWithoutAnyShowsNoSessions()
         {
             await using var app = await AppSession.StartAsync();
-            var olena = await Olena(app);
+            var olena = await app.OlenaOnAnotherPhone();
             await TwoFinishedSessions(app, olena);
             var sessions = await olena.SearchChargingSessions(null, null, null, null, null, 1000, null);
             var costs = sessions.Select(s => ((double)s.PaymentAmount).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " UAH").ToList();

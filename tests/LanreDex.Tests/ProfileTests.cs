@@ -152,8 +152,7 @@ namespace LanreDex.Tests
         {
             await using var app = await AppSession.StartAsync();
             // Olena charges from another phone; the backend notes the session's start and end.
-            var otherPhone = new DataManager(app.Backend.Url);
-            await otherPhone.LogIn("olena@example.com", "secret123", null, string.Empty);
+            var otherPhone = await app.OlenaOnAnotherPhone();
             var start = await otherPhone.StartChargingSession(11, FrontEndEnum.Xamarin, "test", null, 1, 1, null, null, 5, PaymentServiceEnum.Account, string.Empty);
             await otherPhone.StopChargingSession(start.ChargingSessionId);
 
