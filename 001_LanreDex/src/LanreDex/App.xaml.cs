@@ -104,6 +104,7 @@ namespace LanreDex
 
         static DateTime lastClick = DateTime.MinValue;
         static CancellationTokenSource positionCancel;
+        static CancellationTokenSource customerCancel;
 
         public App()
         {
@@ -247,7 +248,7 @@ namespace LanreDex
         /// <summary>
         /// Awaits a backend call for at most delay ms. When the server cannot be reached or does
         /// not answer in time, the "server is not responding" screen shows (or message as a toast)
-        /// and the default value comes back.
+        /// and the default value comes back; an error the server answers gives the default value alone.
         /// </summary>
         public static async Task<T> RunTaskWithDelay<T>(Task<T> task, INavigation navigation = null, int? delay = null, string message = null, CancellationToken token = default)
         {
@@ -263,6 +264,12 @@ namespace LanreDex
             catch (HttpRequestException ex)
             {
                 Crashes.TrackError(ex);
+            }
+            catch (RestException ex)
+            {
+                // The server answered with an error: the caller handles the default result.
+                Crashes.TrackError(ex);
+                return default(T);
             }
             await ShowServerNotResponding(navigation, message);
             return default(T);
@@ -384,12 +391,48 @@ namespace LanreDex
                 cancel.Cancel();
             }
             CancelUpdatingChargingSession.Clear();
+            customerCancel?.Cancel();
             CustomerData = NewCustomerData();
             ChargingSessions = new ConcurrentQueue<ChargingSessionData>();
             LastChargingSessions = null;
             Cards = new List<Card>();
             RFIDs = new List<RFIDData>();
             Notifications = new List<Notifications>();
+        }
+
+        /// <summary>
+        /// Long-polls the signed-in customer's data, so that CustomerData (balances, favourites)
+        /// follows the server until the customer signs out.
+        /// </summary>
+        public static void RunUpdateCustomerDataTask()
+        {
+            customerCancel?.Cancel();
+            customerCancel = new CancellationTokenSource();
+            var token = customerCancel.Token;
+            Task.Run(async () =>
+            {
+                string marker = "first";
+                while (!token.IsCancellationRequested && DataManager.IsLoggedIn)
+                {
+                    try
+                    {
+                        var customer = await DataManager.GetCustomerDataLongPolling(CustomerData.Id, marker);
+                        marker = "next";
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            if (customer != null && !token.IsCancellationRequested && DataManager.IsLoggedIn)
+                            {
+                                CustomerData = customer;
+                            }
+                        });
+                    }
+                    catch (Exception ex)
+                    {
+                        Crashes.TrackError(ex);
+                        await Task.Delay(5000, token).ContinueWith(t => { });
+                    }
+                }
+            }).Forget();
         }
 
         #endregion
@@ -543,14 +586,17 @@ namespace LanreDex
                     var session = await DataManager.GetChargingSession(sessionId);
                     var others = ChargingSessions.Where(s => s.Id != sessionId).ToList();
                     bool active = session != null && session.Status != ChargingSessionStatusEnum.SessionDone.ToString();
-                    if (active)
+                    if (session != null)
                     {
                         others.Add(session);
                     }
                     ChargingSessions = new ConcurrentQueue<ChargingSessionData>(others);
-                    RaiseChargingSessionsUpdated();
+                    // The pages see a finished session in its final state before it leaves the list.
+                    await BeginInvokeOnMainThreadAsync(() => ChargingSessionsUpdated?.Invoke());
                     if (!active)
                     {
+                        ChargingSessions = new ConcurrentQueue<ChargingSessionData>(ChargingSessions.Where(s => s.Id != sessionId));
+                        RaiseChargingSessionsUpdated();
                         // The session's payment has settled: the balances come fresh.
                         var customer = await DataManager.GetCustomerData();
                         Device.BeginInvokeOnMainThread(() => CustomerData = customer);

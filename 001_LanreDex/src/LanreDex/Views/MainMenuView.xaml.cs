@@ -132,8 +132,12 @@ namespace LanreDex.Views
             }
             else
             {
-                // A signed-in customer follows the stations as a guest does.
+                // A signed-in customer follows the stations, its sessions and its position as a
+                // guest does, and its own data besides.
                 App.RestartLPForAllStations();
+                App.RunUpdateChargingSessionsTask();
+                App.RunUpdatePositionTask();
+                App.RunUpdateCustomerDataTask();
                 Grid.SetRow(GridProfile, 0);
                 Grid.SetRow(GridAStatistics, 1);
                 Grid.SetRow(GridMap, 2);

@@ -60,6 +60,12 @@ namespace LanreDex.Views {
 			int index = App.ChargingSessions.ToList().FindIndex(item => item.Id == chargingSessionData.Id);
 			if (index != -1) {
 				chargingSessionData = App.ChargingSessions.ToList()[index];
+				// A cancelled reservation returns to the active sessions list, as in StartTimer.
+				if (chargingSessionData.ReservationStatus == eReservationStatus.Canceled && !isBackClicked) {
+					isBackClicked = true;
+					App.PopToMainMenuPage(new ActiveSessionsPage()).Forget();
+					return;
+				}
 				if (chargingSessionData.ReservationStartDateEpochtime != null) {
 					if (chargingSessionData.MaxReservationTime != null) {
 						// The end time is the reservation start plus MaxReservationTime in
