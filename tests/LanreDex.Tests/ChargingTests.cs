@@ -57,7 +57,7 @@ namespace LanreDex.Tests
         {
             await using var app = await SignedInAsync();
             OpenStation(app, 2);
-            app.Do("tap B2", "back");
+            app.Do("tap 2", "back");
             Scan(app, 2);
             var mode = app.Do("tap buttonStartCharge", "tap TimeChargers");
             Assert.Contains("Label#LabelPrice \"Free\"", mode);
@@ -117,7 +117,7 @@ namespace LanreDex.Tests
         {
             await using var app = await SignedInAsync();
             OpenStation(app, 1);
-            app.Do("tap QuickStart", "answer A1 - Type2 - 22 kW", "wait 1");
+            app.Do("tap QuickStart", "answer 1 - Type2 - 22 kW", "wait 1");
             var list = app.Do("back", "tap MenuGrid", "wait 1.6", "tap GridActivSession", "wait 1");
             Assert.Contains("== ActiveSessionsPage", list);
             Assert.Contains("Label#StatusPort \"Charging in progress\"", list);

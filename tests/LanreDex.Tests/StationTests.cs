@@ -55,7 +55,7 @@ namespace LanreDex.Tests
             Assert.Contains("pin \"River Park\" (Available)", map);
             var card = app.Do("tap River Park");
             Assert.Contains("Label#StationName \"River Park\"", card);
-            Assert.Contains("Label#PortCounter \"C2\"", card);
+            Assert.Contains("Label#PortCounter \"2\"", card);
         }
 
         [Fact]
@@ -104,7 +104,7 @@ namespace LanreDex.Tests
         {
             await using var app = await SignedInAsync();
             var page = app.Do("tap Vinnytsia Centre", "tap NativeStationInfoView", "wait 0.5");
-            Assert.Contains("Label#PortCounter \"A2\"", page);
+            Assert.Contains("Label#PortCounter \"2\"", page);
             Assert.Contains("Label#ConnectorType \"Type2\"", page);
             Assert.Contains("Label#CellTariff \"8.5 UAH/kWh\"", page);
 
@@ -113,6 +113,15 @@ namespace LanreDex.Tests
             Assert.Contains("Label \"23:00\"\n        Label \" - \"\n        Label \"7:00\"\n        Label \"5.95\"", rules.Replace("\r", ""));
             Assert.Contains("Label \"Sun, Sat:\"", rules);
             Assert.Contains("Label \"7.50\"", rules);
+        }
+
+        [Fact]
+        public async Task TheStationPageShowsAButtonPerPortAndAPortStatusSetOnTheBackend()
+        {
+            await using var app = await SignedInAsync();
+            Assert.Contains("Button \"2 CCS2\"", app.Do("tap Vinnytsia Centre", "tap NativeStationInfoView", "wait 0.5"));
+            await app.Backend.Test("/test/ports/11/status?value=Occupied");
+            Assert.Contains("Label#PortStatus \"Occupied\"", app.DoUntil("Label#PortStatus \"Occupied\"", "wait 5"));
         }
 
         [Fact]
