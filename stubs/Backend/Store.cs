@@ -302,6 +302,7 @@ namespace LanreDex.Backend
                 }
                 else
                 {
+                    session.PaymentAmount = hold;
                     SetPort(port, PortStatusEnum.Reserved);
                     return session;
                 }
@@ -444,6 +445,7 @@ namespace LanreDex.Backend
                 session.Status = ChargingSessionStatusEnum.SessionDone.ToString();
                 session.SessionStopDateEpochtime = Now;
                 session.StopReason = StopReasonEnum.StoppedByCustomer.ToString();
+                session.StateOfChargingStation = ChargingSessionState.Finished;
                 session.PaymentAmount = 0;
                 SetPort(Ports[(long)session.PortId], PortStatusEnum.Available);
                 Settle(session, 0);

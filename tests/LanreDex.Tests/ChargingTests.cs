@@ -155,8 +155,9 @@ namespace LanreDex.Tests
             var printed = AppSession.Printed(() => waiting = app.Do("tap ButtonNext"));
             Assert.Contains("open: https://www.liqpay.ua/api/3/checkout?data=", printed);
             Assert.Contains("Label#StatusStr \"Waiting for payment\"", waiting);
+            Assert.Contains("Label#LabelCurrVolt \"--\"", waiting);
 
-            app.Do("wait 1.6", "tap ButtonNext", "wait 1");
+            Assert.Contains("== ChargingModeView", app.Do("wait 1.6", "tap ButtonNext", "wait 1"));
             var menu = app.Do("back", "back", "tap MenuGrid", "wait 1.6", "tap GridActivSession", "wait 1");
             Assert.Contains("No Active Sessions", menu);
             Assert.Contains("Label#MainAcc \"500.00\"", app.Do("tap MenuGrid"));
