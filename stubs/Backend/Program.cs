@@ -271,7 +271,7 @@ namespace LanreDex.Backend
                 {
                     throw new ApiError(400, "An e-mail is required");
                 }
-                if (string.IsNullOrEmpty(data.Password) || data.Password.Length < 6)
+                if (string.IsNullOrEmpty(data.Password) || data.Password.Length < 5)
                 {
                     throw new ApiError(400, "The password is too short");
                 }
@@ -313,7 +313,7 @@ namespace LanreDex.Backend
                     {
                         throw new ApiError(403, "The current password is wrong");
                     }
-                    if (string.IsNullOrEmpty(data.Password) || data.Password.Length < 6)
+                    if (string.IsNullOrEmpty(data.Password) || data.Password.Length < 5)
                     {
                         throw new ApiError(400, "The password is too short");
                     }
