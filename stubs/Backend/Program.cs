@@ -680,17 +680,6 @@ namespace LanreDex.Backend
                 store.Touch("rfid/" + id);
                 return value;
             });
-            Map("POST", "/test/pay/{id:long}", (c, b) =>
-            {
-                var session = store.Sessions.TryGetValue(Id(c), out var s) ? s : throw new ApiError(404, "No such charging session");
-                store.Pay(store.Payment(session) ?? throw new ApiError(409, "The session has nothing to pay"));
-                return true;
-            });
-            Map("POST", "/test/payments/{id:long}/pay", (c, b) =>
-            {
-                store.Pay(store.Payments.TryGetValue(Id(c), out var p) ? p : throw new ApiError(404, "No such payment"));
-                return true;
-            });
             Map("POST", "/test/ports/{id:long}/status", (c, b) =>
             {
                 store.SetPort(store.Port(Id(c)), Enum.Parse<PortStatusEnum>(Q(c, "value") ?? "Available"));

@@ -225,7 +225,7 @@ namespace LanreDex.Backend
 
         /// <summary>
         /// Creates a session on a free port. Paid by the account it starts at once; paid by any
-        /// other service it waits in SessionStart for its payment (see Pay).
+        /// other service it waits in SessionStart for its payment, which this stand-in never takes.
         /// </summary>
         public ChargingSessionData Start(long? customerId, PortData port, string frontEnd, long? carId, long? reservationTime, long? chargeTime, double? maxEnergy, string service)
         {
@@ -490,42 +490,6 @@ namespace LanreDex.Backend
             payment.PaidDateEpochtime = now;
             payment.Status = PaymentStatusEnum.Paid.ToString();
             Touch("customer/" + payment.CustomerId);
-        }
-
-        /// <summary>
-        /// What a payment page would do: marks a waiting payment paid, then tops up its account
-        /// or starts its session.
-        /// </summary>
-        public void Pay(PaymentData payment)
-        {
-            if (payment.Status != PaymentStatusEnum.Wait.ToString())
-            {
-                throw new ApiError(409, "The payment is not waiting");
-            }
-            long now = Now;
-            payment.Status = PaymentStatusEnum.Paid.ToString();
-            payment.PaidDateEpochtime = payment.UpdateDateEpochtime = now;
-            if (payment.ChargingSessionId != null)
-            {
-                payment.AmountPaid = payment.AmountHold;
-                payment.HoldDateEpochtime = now;
-                var session = Sessions[(long)payment.ChargingSessionId];
-                if (session.Status == ChargingSessionStatusEnum.SessionStart.ToString())
-                {
-                    session.PaymentHolded = true;
-                    Ports[(long)session.PortId].Status = PortStatusEnum.Available.ToString();
-                    Begin(session);
-                }
-                return;
-            }
-            payment.AmountPaid = payment.AmountPay;
-            var account = Customers[(long)payment.CustomerId].Accounts.First(a => a.Id == payment.ToAccount);
-            account.AvailableAmount = (account.AvailableAmount ?? 0) + payment.AmountPay;
-            account.TotalAmount = (account.TotalAmount ?? 0) + payment.AmountPay;
-            account.UpdateDateEpochtime = now;
-            payment.AccountTotalAmount = account.TotalAmount;
-            Touch("customer/" + payment.CustomerId);
-            Notify(payment.CustomerId, "AF", "Account topped up", string.Format(CultureInfo.InvariantCulture, "{0:0.00} {1} added", payment.AmountPay, payment.Currency));
         }
 
         /// <summary>
