@@ -189,6 +189,7 @@ namespace LanreDex.Backend
             me.Country = data.Country ?? me.Country;
             me.Town = data.Town ?? me.Town;
             me.Address = data.Address ?? me.Address;
+            me.PostIndex = data.PostIndex ?? me.PostIndex;
             me.Language = data.Language ?? me.Language;
             me.DefaultCurrency = data.DefaultCurrency ?? me.DefaultCurrency;
             me.CustomerType = data.CustomerType ?? me.CustomerType;

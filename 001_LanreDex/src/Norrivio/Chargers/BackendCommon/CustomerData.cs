@@ -48,6 +48,9 @@ namespace Norrivio.Chargers.BackendCommon
 		public string Address { get; set; }
 
 		[DataMember(IsRequired = false, EmitDefaultValue = false)]
+		public string PostIndex { get; set; }
+
+		[DataMember(IsRequired = false, EmitDefaultValue = false)]
 		public string Language { get; set; }
 
 		[DataMember(IsRequired = false, EmitDefaultValue = false)]
