@@ -132,6 +132,9 @@ namespace LanreDex.Tests
             Assert.Contains($"Label#LabelSumHRV \"{sum.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)}\"", statistics);
             var chart = Regex.Match(statistics, "ChartView#chartView \"(.*)\"").Groups[1].Value;
             Assert.All(sessions, s => Assert.Contains(": " + s.PaymentAmount, chart));
+            // Loading leaves the full-screen chart shown without a chart: the first tap hides it, the second opens it.
+            Assert.Contains($"ChartView#ChartViewBig \"{chart}\"", app.Do("wait 1.6", "tap StatisticsGrid", "wait 1.6", "tap StatisticsGrid"));
+            app.Do("wait 0.6", "tap ChartViewBig");
 
             var empty = app.Do("tap CalendarButton", "pick PickerDate1 2020-01-01", "pick PickerDate2 2020-01-05", "tap ButtonAccept");
             Assert.Contains("Label#LabelNoChargingSessions \"No charging sessions\"", empty);

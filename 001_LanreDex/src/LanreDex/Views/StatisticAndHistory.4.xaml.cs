@@ -331,6 +331,7 @@ namespace LanreDex.Views
                 App.MasterCommonPage.IsGestureEnabled = false;
                 MessagingCenter.Send(this, "graphic");
                 ChartViewBig.IsVisible = true;
+                chart.Entries = chartEntries;
                 ChartViewBig.Chart = chart;
 
             }
