@@ -166,6 +166,7 @@ namespace LanreDex.Views
                     curModelDic = brands.Where(b => b.Brand == existCar.Brand).Select(b => b.Models).First();
                     PickerModel.ItemsSource = new List<string>(curModelDic.Select(m => m.Name));
                     PickerModel.SelectedItem = curModelDic.First(m => m.Name == existCar.Model).Name;
+                    PickerYear.SelectedItem = existCar.BatteryCapacity;
                 }
 
                 EntryRegNumber.Text = existCar.RegNumber;
