@@ -1,4 +1,4 @@
-// Stand-in for the Xam.Plugin.Connectivity package (not served by NuGet here): only the member LanreDex calls; reachability is a real TCP connect to port 80.
+// Stand-in for the Xam.Plugin.Connectivity package (not served by NuGet here): only the member LanreDex calls; reachability is a real TCP connect to port 80 while the phone's network is on.
 using System;
 using System.Net.Sockets;
 using System.Threading;
@@ -13,8 +13,15 @@ namespace Plugin.Connectivity
 
     public class ConnectivityImplementation
     {
+        // Set by the device driver; false means the phone's network is off and nothing is reachable.
+        public bool IsConnected { get; set; } = true;
+
         public async Task<bool> IsReachable(string host, int msTimeout)
         {
+            if (!IsConnected)
+            {
+                return false;
+            }
             try
             {
                 using var cancel = new CancellationTokenSource(msTimeout);

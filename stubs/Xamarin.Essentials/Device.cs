@@ -51,12 +51,14 @@ namespace Xamarin.Essentials
 
     public enum NetworkAccess
     {
+        None,
         Internet
     }
 
     public static class Connectivity
     {
-        public static NetworkAccess NetworkAccess => NetworkAccess.Internet;
+        // Set by the device driver: the phone's network on or off.
+        public static NetworkAccess NetworkAccess { get; set; } = NetworkAccess.Internet;
     }
 
     public enum DistanceUnits

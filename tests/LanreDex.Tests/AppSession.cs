@@ -22,7 +22,9 @@ namespace LanreDex.Tests
         public static async Task<AppSession> StartAsync()
         {
             var session = new AppSession { Backend = await Backend.StartAsync() };
-            // A new phone: no position yet, and none of an earlier test's stations or filter.
+            // A new phone: its network on, no position yet, and none of an earlier test's stations or filter.
+            Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.Internet;
+            Plugin.Connectivity.CrossConnectivity.Current.IsConnected = true;
             Plugin.Geolocator.CrossGeolocator.Current.CurrentPosition = null;
             App.CurrentPosition = null;
             App.AllStations.Clear();

@@ -15,5 +15,15 @@ namespace LanreDex.Tests
             Assert.Contains("== LoginPage", screen);
             Assert.Contains("RoundedButton#ButtonLogin \"LOG IN\"", screen);
         }
+
+        [Fact]
+        public async Task WithThePhonesNetworkOffTheAppStartsOnTheNoInternetScreenAndRefreshLeavesItOnceOn()
+        {
+            await using var app = await AppSession.StartAsync();
+            app.Do("net off");
+            app.Restart();
+            Assert.Contains("Label#LabelOfflineFirst \"You are offline.\"", app.Do("show"));
+            Assert.DoesNotContain("== LoadingPage", app.Do("net on", "tap ButtonNext", "wait 1.5"));
+        }
     }
 }

@@ -93,6 +93,9 @@ namespace LanreDex.Headless
                     case "gps":
                         Gps(string.Join(" ", words.Skip(1)));
                         break;
+                    case "net":
+                        Net(Arg(1));
+                        break;
                     case "scan":
                         Scan(string.Join(" ", words.Skip(1)));
                         break;
@@ -115,7 +118,7 @@ namespace LanreDex.Headless
         }
 
         /// <summary>The commands; "type input TEXT" fills a pending prompt, whose accept button returns it.</summary>
-        public const string Usage = "show | tap NAME-or-TEXT | type NAME TEXT | pick NAME VALUE | back | answer BUTTON | wait SECONDS | gps LAT LON (or off) | scan TEXT | scroll NAME | quit";
+        public const string Usage = "show | tap NAME-or-TEXT | type NAME TEXT | pick NAME VALUE | back | answer BUTTON | wait SECONDS | gps LAT LON (or off) | net on|off | scan TEXT | scroll NAME | quit";
 
         /// <summary>Taps the named or labelled view: a button, gesture, list row, toolbar item, tab or dialog button.</summary>
         public void Tap(string target)
@@ -239,6 +242,20 @@ namespace LanreDex.Headless
             object position = value.Trim() == "off" ? null : Activator.CreateInstance(System.Type.GetType("Plugin.Geolocator.Abstractions.Position, Plugin.Geolocator", true),
                 double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
             DeviceScreen.Run(() => geolocator.GetType().GetProperty("CurrentPosition").SetValue(geolocator, position));
+            Settle();
+        }
+
+        /// <summary>Switches the phone's network on or off, as both connectivity stand-ins report it.</summary>
+        public void Net(string value)
+        {
+            bool on = ParseOnOff(value);
+            var connectivity = System.Type.GetType("Plugin.Connectivity.CrossConnectivity, Plugin.Connectivity", true).GetProperty("Current").GetValue(null);
+            var access = System.Type.GetType("Xamarin.Essentials.NetworkAccess, Xamarin.Essentials", true);
+            DeviceScreen.Run(() =>
+            {
+                connectivity.GetType().GetProperty("IsConnected").SetValue(connectivity, on);
+                System.Type.GetType("Xamarin.Essentials.Connectivity, Xamarin.Essentials", true).GetProperty("NetworkAccess").SetValue(null, Enum.Parse(access, on ? "Internet" : "None"));
+            });
             Settle();
         }
 
