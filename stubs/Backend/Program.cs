@@ -189,6 +189,7 @@ namespace LanreDex.Backend
             me.Country = data.Country ?? me.Country;
             me.Town = data.Town ?? me.Town;
             me.Address = data.Address ?? me.Address;
+            me.PostIndex = data.PostIndex ?? me.PostIndex;
             me.Language = data.Language ?? me.Language;
             me.DefaultCurrency = data.DefaultCurrency ?? me.DefaultCurrency;
             me.CustomerType = data.CustomerType ?? me.CustomerType;
@@ -271,7 +272,7 @@ namespace LanreDex.Backend
                 {
                     throw new ApiError(400, "An e-mail is required");
                 }
-                if (string.IsNullOrEmpty(data.Password) || data.Password.Length < 6)
+                if (string.IsNullOrEmpty(data.Password) || data.Password.Length < 5)
                 {
                     throw new ApiError(400, "The password is too short");
                 }
@@ -313,7 +314,7 @@ namespace LanreDex.Backend
                     {
                         throw new ApiError(403, "The current password is wrong");
                     }
-                    if (string.IsNullOrEmpty(data.Password) || data.Password.Length < 6)
+                    if (string.IsNullOrEmpty(data.Password) || data.Password.Length < 5)
                     {
                         throw new ApiError(400, "The password is too short");
                     }
@@ -679,17 +680,6 @@ namespace LanreDex.Backend
                 store.CardsAtPorts[id] = value;
                 store.Touch("rfid/" + id);
                 return value;
-            });
-            Map("POST", "/test/pay/{id:long}", (c, b) =>
-            {
-                var session = store.Sessions.TryGetValue(Id(c), out var s) ? s : throw new ApiError(404, "No such charging session");
-                store.Pay(store.Payment(session) ?? throw new ApiError(409, "The session has nothing to pay"));
-                return true;
-            });
-            Map("POST", "/test/payments/{id:long}/pay", (c, b) =>
-            {
-                store.Pay(store.Payments.TryGetValue(Id(c), out var p) ? p : throw new ApiError(404, "No such payment"));
-                return true;
             });
             Map("POST", "/test/ports/{id:long}/status", (c, b) =>
             {

@@ -57,7 +57,7 @@ namespace LanreDex.Tests
         {
             await using var app = await SignedInAsync();
             OpenStation(app, 2);
-            app.Do("tap B2", "back");
+            app.Do("tap 2", "back");
             Scan(app, 2);
             var mode = app.Do("tap buttonStartCharge", "tap TimeChargers");
             Assert.Contains("Label#LabelPrice \"Free\"", mode);
@@ -117,7 +117,7 @@ namespace LanreDex.Tests
         {
             await using var app = await SignedInAsync();
             OpenStation(app, 1);
-            app.Do("tap QuickStart", "answer A1 - Type2 - 22 kW", "wait 1");
+            app.Do("tap QuickStart", "answer 1 - Type2 - 22 kW", "wait 1");
             var list = app.Do("back", "tap MenuGrid", "wait 1.6", "tap GridActivSession", "wait 1");
             Assert.Contains("== ActiveSessionsPage", list);
             Assert.Contains("Label#StatusPort \"Charging in progress\"", list);
@@ -155,8 +155,9 @@ namespace LanreDex.Tests
             var printed = AppSession.Printed(() => waiting = app.Do("tap ButtonNext"));
             Assert.Contains("open: https://www.liqpay.ua/api/3/checkout?data=", printed);
             Assert.Contains("Label#StatusStr \"Waiting for payment\"", waiting);
+            Assert.Contains("Label#LabelCurrVolt \"--\"", waiting);
 
-            app.Do("wait 1.6", "tap ButtonNext", "wait 1");
+            Assert.Contains("== ChargingModeView", app.Do("wait 1.6", "tap ButtonNext", "wait 1"));
             var menu = app.Do("back", "back", "tap MenuGrid", "wait 1.6", "tap GridActivSession", "wait 1");
             Assert.Contains("No Active Sessions", menu);
             Assert.Contains("Label#MainAcc \"500.00\"", app.Do("tap MenuGrid"));
