@@ -77,7 +77,8 @@ namespace LanreDex.Views
             {
                 lineReaded = r.ReadToEnd();
             }
-            // Each line of the resource becomes one picker item, without the line's '\r'.
+            // Each line of the resource becomes one picker item, without the line's '\r' (every line
+            // ends with "\r", which PersonalInfoEditPage drops as the line's last character on Android).
             foreach (var item in lineReaded.Split('\n'))
             {
                 EntryTown.Items.Add(item.TrimEnd('\r'));
