@@ -61,9 +61,9 @@ namespace LanreDex.Views
 
         /// <summary>
         /// Besides the labels, this applies the theme, rebuilds ChargingSession from
-        /// chargingSessionData, sets the fast-charging flag and starts the ChargeTime loop and StartChargingTimer.
-        /// OnAppearing calls it on every appearance, so each appearance creates a new
-        /// CancellationTokenSource and a new loop.
+        /// chargingSessionData, sets the fast-charging flag and starts the ChargeTime and
+        /// StartChargingTimer loops. OnAppearing calls it on every appearance, so each appearance
+        /// creates a new CancellationTokenSource and two new loops.
         /// </summary>
         public void SetStaticLabels()
         {
@@ -157,8 +157,8 @@ namespace LanreDex.Views
 
             chargeTimerCancelSource = new CancellationTokenSource();
 
-            // The loop is not awaited. Its exceptions are not seen here, and it keeps running on
-            // the thread pool.
+            // The loops are not awaited. Their exceptions are not seen here, and they keep running
+            // on the thread pool.
             Task.Run(ChargeTime, chargeTimerCancelSource.Token).Forget();
             Task.Run(StartChargingTimer, chargeTimerCancelSource.Token).Forget();
         }

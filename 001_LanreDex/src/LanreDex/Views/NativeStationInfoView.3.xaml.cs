@@ -63,8 +63,8 @@ namespace LanreDex.Views
         private Image ToolImg;
 
         /// <summary>
-        /// Builds the whole card in code. The row and column fields kept here are resized later by
-        /// QuickStart_Tapped, so they must stay the same objects that were added to the grids.
+        /// Builds the whole card in code. The row and column fields kept here are the same objects
+        /// that were added to the grids.
         /// </summary>
         private void InitializeComponent()
         {
