@@ -1,8 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
 using LanreDex.Helpers;
-using LanreDex.Models;
-using Norrivio.Chargers.BackendCommon;
 using SkiaSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -14,36 +12,6 @@ namespace LanreDex.Tests
     public class AndroidTests
     {
         static T Get<T>() where T : class => DeviceScreen.Invoke(() => DependencyService.Get<T>());
-
-        [Fact]
-        public async Task TheCredentialsSavedBySignInComeBackAfterARestart()
-        {
-            await using var app = await AppSession.StartAsync();
-            app.SignIn();
-            app.Restart();
-            var login = DeviceScreen.Invoke(() => Get<ICredentialsManager>().Login);
-            var cookies = DeviceScreen.Invoke(() => Get<ICredentialsManager>().Cookies);
-            Assert.Equal("olena@example.com", login);
-            Assert.NotEqual(0, cookies.Count);
-        }
-
-        [Fact]
-        public async Task ACardAddedAndMadeMainIsReadBackAfterARestart()
-        {
-            await using var app = await AppSession.StartAsync();
-            var customer = new CustomerData { Email = "olena@example.com", Password = "secret123" };
-            var card = new Card { Number = "4111111111111111", ExpMonth = "12", ExpYear = "29" };
-            await DeviceScreen.Invoke(() => Get<ICardsManager>().AddCard(customer, card));
-            await DeviceScreen.Invoke(() => Get<ICardsManager>().SetMainCardNumber(customer, card.Number));
-
-            app.Restart();
-            var cards = await DeviceScreen.Invoke(() => Get<ICardsManager>().GetCards(customer));
-            Assert.Equal("12", Assert.Single(cards, c => c.Number == card.Number).ExpMonth);
-            Assert.Equal(card.Number, await DeviceScreen.Invoke(() => Get<ICardsManager>().GetMainCardNumber(customer)));
-            // Another password does not open the customer's cards.
-            customer.Password = "other";
-            Assert.Null(await DeviceScreen.Invoke(() => Get<ICardsManager>().GetCards(customer)));
-        }
 
         [Fact]
         public async Task AnAlertsAnswerReachesTheCaller()

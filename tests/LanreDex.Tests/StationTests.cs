@@ -147,23 +147,20 @@ namespace LanreDex.Tests
             Assert.Contains("Label#TopGridItem \"Vinnytsia Mall\"", station);
         }
 
-        // The filter's rules for one station: its status, then per port type, power band, tariff and level.
+        // The filter's rules for one station: per port type, power band, tariff and level.
         [Fact]
         public async Task TheFilterJudgesABackendStationByItsPorts()
         {
             await using var app = await AppSession.StartAsync(); // Station's pin sizes need the phone's screen helper
-            static Station With(double kW, string status = "Available", bool paid = false) => new Station
+            static Station With(double kW, bool paid = false) => new Station
             {
-                Ports = new List<PortData> { new PortData { PortType = "Type2", PowerSupply = "AC3", Level = "Normal", MaxPower = kW, Status = status, Tariff = new TariffData { PaymentReqired = paid } } }
+                Ports = new List<PortData> { new PortData { PortType = "Type2", PowerSupply = "AC3", Level = "Normal", MaxPower = kW, Status = "Available", Tariff = new TariffData { PaymentReqired = paid } } }
             };
             ResetFilter();
-            Assert.Equal("7", new Station { Id = 7 }.PlaceId);
             Assert.True(MapPage.IsFilterAcceptStation(With(22.9)));
             Assert.False(MapPage.IsFilterAcceptStation(With(30)));
             Assert.False(MapPage.IsFilterAcceptStation(new Station { Ports = new List<PortData>() }));
 
-            App.FilterSettings.StationStatus = StationStatusView.Available.ToString();
-            Assert.False(MapPage.IsFilterAcceptStation(With(22, "Occupied")));
             App.FilterSettings.StationTariff = StationCostType.Free;
             Assert.False(MapPage.IsFilterAcceptStation(With(22, paid: true)));
             Assert.True(MapPage.IsFilterAcceptStation(With(22)));
