@@ -60,16 +60,16 @@ namespace LanreDex.Tests
 
             app.Restart();
             cards = app.Do("answer No", Menu, "wait 0.6", "tap GridProfile", "wait 0.6", "tap LabelMyCards");
-            Assert.Contains("Label \"**** 1111\"\n          Label \"Main\"", cards.Replace("\r", ""));
-            cards = app.Do("tap \"**** 0004\"", "answer Yes");
-            Assert.Contains("Label \"**** 0004\"\n          Label \"Main\"", cards.Replace("\r", ""));
-            Assert.Equal(1, Count(cards, "Label \"Main\""));
-            app.Do("wait 0.6", "tap Delete", "answer Yes");
+            Assert.Contains("Label \"**** 1111\"\n        Grid [tap RemoveCell_Tapped]\n          SvgCachedImage#CancelWhiteIcon", cards.Replace("\r", ""));
+            cards = app.Do("wait 1.6", "tap \"**** 0004\"", "answer Yes");
+            Assert.Contains("Label \"**** 0004\"\n        Grid [tap RemoveCell_Tapped]\n          SvgCachedImage#CancelWhiteIcon", cards.Replace("\r", ""));
+            Assert.Equal(1, Count(cards, "CancelWhiteIcon"));
+            app.Do("wait 0.6", "tap RemoveCell_Tapped", "answer Yes");
 
             app.Restart();
             cards = app.Do("answer No", Menu, "wait 0.6", "tap GridProfile", "wait 0.6", "tap LabelMyCards");
             Assert.DoesNotContain("**** 1111", cards);
-            Assert.Contains("Label \"**** 0004\"\n          Label \"Main\"", cards.Replace("\r", ""));
+            Assert.Contains("Label \"**** 0004\"\n        Grid [tap RemoveCell_Tapped]\n          SvgCachedImage#CancelWhiteIcon", cards.Replace("\r", ""));
         }
 
         [Fact]

@@ -24,6 +24,18 @@ namespace LanreDex.Models
         [JsonIgnore]
         public string SecureCardNumber => Number != null && Number.Length > 4 && IsStringFromDigits(Number) ? "**** " + Number.Substring(Number.Length - 4) : Number;
 
+        /// <summary>
+        /// The list row of the main card is drawn green, with the white remove icon.
+        /// </summary>
+        [JsonIgnore]
+        public bool IsMainWhiteCancel => IsMain;
+        [JsonIgnore]
+        public bool IsMainCancel => !IsMainWhiteCancel;
+        [JsonIgnore]
+        public Color IsMainColor => IsMainWhiteCancel ? Color.FromHex("#41A250") : (Color)Application.Current.Resources["personalButtonBackground"];
+        [JsonIgnore]
+        public Color IsMainColorText => IsMainWhiteCancel ? Color.White : (Color)Application.Current.Resources["mainTextColor"];
+
         [JsonIgnore]
         public string CardType => CardTypeKey(string.IsNullOrEmpty(Number) ? ' ' : Number[0]);
 

@@ -57,5 +57,16 @@ namespace LanreDex.Views
 			EditButton.IsVisible = App.Cards.Count != 0;
 			EditButton.IsEnabled = App.Cards.Count != 0;
 		}
+
+		// The cross on a row of CardsPage.3's template removes the row's card.
+		void RemoveCell_Tapped(object sender, System.EventArgs e)
+		{
+			Handle_Tapped(sender, e);
+		}
+
+		private sealed partial class lu
+		{
+			internal CardsPage root;
+		}
 	}
 }

@@ -1,5 +1,7 @@
 #pragma warning disable 1591
 
+using Xamarin.Forms;
+
 namespace LanreDex.Views {
     public partial class CardsPage : global::Xamarin.Forms.ContentPage {
         
@@ -118,7 +120,7 @@ namespace LanreDex.Views {
 
                 // Names are registered on the cell's own scope so each row's controls can be found
                 // by name within that row.
-                global::Xamarin.Forms.Internals.NameScope nameScope = new global::Xamarin.Forms.Internals.NameScope();
+                global::Xamarin.Forms.Internals.INameScope nameScope = new global::Xamarin.Forms.Internals.NameScope();
                 global::Xamarin.Forms.Internals.NameScope.SetNameScope(cell, nameScope);
                 nameScope.RegisterName("CellFrame", cellFrame);
                 // StyleId is only set when empty, so a value already assigned is kept.
