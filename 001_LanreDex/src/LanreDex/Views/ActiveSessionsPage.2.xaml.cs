@@ -264,6 +264,20 @@ namespace LanreDex.Views
             return cell;
         }
 
+        /// <summary>
+        /// The list's row template: each row is a session card that LoadSessionCellTemplate builds.
+        /// </summary>
+        private sealed class ActiveSessionCellTemplate
+        {
+            internal object[] parentValues;
+            internal ActiveSessionsPage root;
+
+            internal object LoadDataTemplate()
+            {
+                return root.LoadSessionCellTemplate();
+            }
+        }
+
         private Label CreateLabel(string styleKey, double opacity, string textPath)
         {
             // The style is looked up once when the label is built, so changing the style resource

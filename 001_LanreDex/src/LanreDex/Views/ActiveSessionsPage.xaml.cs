@@ -75,7 +75,13 @@ namespace LanreDex.Views
             listView.SetValue(View.MarginProperty, (Xamarin.Forms.Thickness)onPlatform);
             listView.BindingContext = this;
 
-            var itemTemplate = new DataTemplate(LoadSessionCellTemplate);
+            var itemTemplate = new DataTemplate();
+            var cellTemplate = new ActiveSessionCellTemplate
+            {
+                parentValues = new object[] { itemTemplate, listView, contentGrid, rootGrid, this },
+                root = this
+            };
+            ((IDataTemplate)itemTemplate).LoadTemplate = cellTemplate.LoadDataTemplate;
             listView.ItemTemplate = itemTemplate;
             contentGrid.Children.Add(listView);
 

@@ -131,14 +131,15 @@ namespace LanreDex.Views.MAC1.LoginView.MAC1.ChoiceCharging
 				Margin = new Thickness(0, 0, 0, 15)
 			};
 
+			// The rows are RuleItems, which .3's template binds.
+			this.Resources["RuleItem"] = CreateRuleItemTemplate();
 			ListViewItem = new ListView(ListViewCachingStrategy.RecycleElement)
 			{
 				VerticalOptions = LayoutOptions.FillAndExpand,
 				HasUnevenRows = true,
 				Margin = new Thickness(5, 5, 5, 0),
 				SeparatorVisibility = SeparatorVisibility.None,
-				// The rows are RuleItems, which .3's template binds.
-				ItemTemplate = CreateRuleItemTemplate()
+				ItemTemplate = (DataTemplate)this.Resources["RuleItem"]
 			};
 			ListViewItem.SetDynamicResource(BackgroundColorProperty, "mainBackgroundColor");
 			rules.Children.Add(ListViewItem);
