@@ -7,6 +7,8 @@ using Android.Graphics.Drawables;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(RoundedButton), typeof(RoundedButtonRenderer))]
+
 namespace LanreDex.Droid
 {
     /// <summary>

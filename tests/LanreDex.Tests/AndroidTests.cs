@@ -14,6 +14,13 @@ namespace LanreDex.Tests
         static T Get<T>() where T : class => DeviceScreen.Invoke(() => DependencyService.Get<T>());
 
         [Fact]
+        public async Task TheRegisteredRendererRoundsTheLogInButton()
+        {
+            await using var app = await AppSession.StartAsync();
+            Assert.Contains("RoundedButton#ButtonLogin \"LOG IN\" (corner radius 20)", app.Do("show"));
+        }
+
+        [Fact]
         public async Task AnAlertsAnswerReachesTheCaller()
         {
             await using var app = await AppSession.StartAsync();

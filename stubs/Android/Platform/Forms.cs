@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -37,6 +38,7 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             }
             initialized = true;
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, "Xamarin.SendAlert", (page, args) =>
             {
                 DeviceScreen.ShowDialog("alert", args.Title, args.Message, new[] { args.Accept, args.Cancel },
@@ -81,11 +83,21 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
+        /// <summary>The renderers made for the shown elements whose type has one registered (ExportRenderer).</summary>
+        public static readonly ConditionalWeakTable<VisualElement, ButtonRenderer> Renderers = new ConditionalWeakTable<VisualElement, ButtonRenderer>();
+
         private static void Enable(Element element)
         {
             if (element is VisualElement visual)
             {
                 visual.IsPlatformEnabled = true;
+                var type = Registrar.Registered.GetHandlerTypeForObject(visual);
+                if (type != null && !Renderers.TryGetValue(visual, out _))
+                {
+                    var renderer = (ButtonRenderer)Activator.CreateInstance(type, DeviceScreen.Activity);
+                    Renderers.Add(visual, renderer);
+                    renderer.SetElement(visual);
+                }
             }
         }
 

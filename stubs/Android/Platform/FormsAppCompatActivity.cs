@@ -1,4 +1,5 @@
-// Stand-in for Xamarin.Forms.Platform.Android's FormsAppCompatActivity, ButtonRenderer and ColorExtensions (called members only).
+// Stand-in for Xamarin.Forms.Platform.Android's FormsAppCompatActivity, ButtonRenderer, Platform.GetRenderer, ExportRendererAttribute
+// and ColorExtensions (called members only).
 using System;
 using System.Linq;
 using Android.App;
@@ -106,12 +107,33 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
+    public static class Platform
+    {
+        /// <summary>The renderer made for the element when it was shown, or null.</summary>
+        public static ButtonRenderer GetRenderer(VisualElement element)
+        {
+            return PageTracker.Renderers.TryGetValue(element, out var renderer) ? renderer : null;
+        }
+    }
+
     public static class ColorExtensions
     {
         public static global::Android.Graphics.Color ToAndroid(this Color self)
         {
             int Channel(double value) => (int)Math.Round(Math.Max(0, Math.Min(1, value)) * 255);
             return new global::Android.Graphics.Color(Channel(self.R), Channel(self.G), Channel(self.B), Channel(self.A));
+        }
+    }
+}
+
+namespace Xamarin.Forms
+{
+    /// <summary>Registers a renderer for an element type: Android makes one for each such element it shows.</summary>
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class ExportRendererAttribute : HandlerAttribute
+    {
+        public ExportRendererAttribute(Type handler, Type target) : base(handler, target)
+        {
         }
     }
 }

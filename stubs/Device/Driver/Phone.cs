@@ -742,6 +742,9 @@ namespace LanreDex.Headless
                 case Label label:
                     return label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
                 case Button button:
+                    // A renderer's rounded background shows its corner radius.
+                    var background = Platform.GetRenderer(button)?.Control.Background as Android.Graphics.Drawables.StateListDrawable;
+                    extra = background?.States.LastOrDefault().Value is Android.Graphics.Drawables.GradientDrawable normal ? $" (corner radius {normal.CornerRadius.ToString(CultureInfo.InvariantCulture)})" : "";
                     return button.Text;
                 case Entry entry:
                     extra = string.IsNullOrEmpty(entry.Placeholder) ? "" : $" placeholder \"{entry.Placeholder}\"";
