@@ -80,15 +80,15 @@ namespace LanreDex.Tests
             var olena = await app.OlenaOnAnotherPhone();
             string before = (await olena.GetCustomerData()).Settings;
             var cards = app.Do("answer No", Menu, "wait 0.6", "tap GridProfile", "wait 0.6", "tap LabelMyCards");
-            Assert.Contains("Picker#PickerRefundMethod \"Virtual account\"", cards);
+            Assert.Contains("Picker#PickerRefundMethod \"Refund to main account\"", cards);
 
-            cards = app.Do("pick PickerRefundMethod Card", "answer No");
-            Assert.Contains("Picker#PickerRefundMethod \"Virtual account\"", cards);
+            cards = app.Do("pick PickerRefundMethod \"Refund to card\"", "answer No");
+            Assert.Contains("Picker#PickerRefundMethod \"Refund to main account\"", cards);
             Assert.Equal(before, (await olena.GetCustomerData()).Settings);
 
-            app.Do("pick PickerRefundMethod Card", "answer Yes");
+            app.Do("pick PickerRefundMethod \"Refund to card\"", "answer Yes");
             Assert.DoesNotContain("RM", (await olena.GetCustomerData()).Settings ?? "");
-            app.Do("pick PickerRefundMethod \"Virtual account\"", "answer Yes");
+            app.Do("pick PickerRefundMethod \"Refund to main account\"", "answer Yes");
             Assert.Equal("RM", (await olena.GetCustomerData()).Settings);
         }
 
