@@ -17,12 +17,13 @@ namespace LanreDex.Tests
         }
 
         [Fact]
-        public async Task WithThePhonesNetworkOffTheAppStartsOnTheNoInternetScreenAndRefreshLeavesItOnceOn()
+        public async Task WithThePhonesNetworkOffTheAppStartsOnTheNoInternetScreenWhichRefreshLeavesOnlyOnceItIsOn()
         {
             await using var app = await AppSession.StartAsync();
             app.Do("net off");
             app.Restart();
             Assert.Contains("Label#LabelOfflineFirst \"You are offline.\"", app.Do("show"));
+            Assert.Contains("Label#LabelOfflineFirst \"You are offline.\"", app.Do("tap ButtonNext", "wait 1.5"));
             Assert.DoesNotContain("== LoadingPage", app.Do("net on", "tap ButtonNext", "wait 1.5"));
         }
     }

@@ -93,10 +93,31 @@ namespace LanreDex.Tests
             var left = Regex.Match(app.Do("wait 2"), "LabelLeftValue \"([0-9:]+)\"").Groups[1].Value;
             Assert.True(string.CompareOrdinal(left, Regex.Match(reserved, "LabelLeftValue \"([0-9:]+)\"").Groups[1].Value) < 0);
 
-            app.Do("wait 1.6", "tap ButtonStop", "answer Yes", "wait 1");
-            Assert.Contains("No Active Sessions", app.Do("wait 1.6", "tap ButtonBack_Tapped", "wait 1"));
+            // The cancelled reservation reaches the page, which leaves for the active sessions list.
+            Assert.Contains("No Active Sessions", app.DoUntil("No Active Sessions", "wait 1.6", "tap ButtonStop", "answer Yes", "wait 1"));
             app.Do("wait 1.6", "tap MenuGrid", "wait 1.6", "tap GridQR");
             Assert.Contains("Label#PortStatus \"Available\"", Scan(app, 1));
+        }
+
+        [Fact]
+        public async Task ASessionThatReachesItsLimitClosesItsPage()
+        {
+            await using var app = await SignedInAsync();
+            OpenStation(app, 1);
+            Assert.Contains("== ChargingProcessView", app.Do("tap buttonStartCharge", "tap KWChargers", "type EntryKW 2", "wait 1.6", "tap ButtonNext", "wait 1"));
+            await app.Backend.Test("/test/clock?seconds=600");
+            Assert.DoesNotContain("== ChargingProcessView", app.DoUntil("== ChargingModeView", "wait 3"));
+        }
+
+        [Fact]
+        public async Task ASessionRunningWhenTheAppStartsOpensFromTheMapsBadge()
+        {
+            await using var app = await SignedInAsync();
+            var olena = await app.OlenaOnAnotherPhone();
+            await olena.StartChargingSession(11, FrontEndEnum.Xamarin, "test", null, 1, 1, null, null, 10, PaymentServiceEnum.Account, string.Empty);
+            app.Restart();
+            app.DoUntil("BadgeView#ActiveSessionsButtonBadgeAndroid", "wait 0.5");
+            Assert.Contains("== ChargingProcessView", app.Do("wait 1.6", "tap Help_ActiveSessions", "wait 1"));
         }
 
         [Fact]

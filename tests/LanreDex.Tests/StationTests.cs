@@ -23,17 +23,10 @@ namespace LanreDex.Tests
                 await app.Backend.Test($"/test/ports/{occupiedPort}/status?value=Occupied");
             }
             app.Do(gps, "wait 1.1");
-            // As a user does, wait until the map has drawn its pins (the first drawing loads the pin images).
+            // As a user does, wait until the map has drawn the three stations' pins (the first drawing loads the pin images).
             var screen = app.SignIn();
-            int pins = -1;
-            for (int i = 0; i < 40; i++)
+            for (int i = 0; i < 40 && Regex.Matches(screen, "- pin \"(Vinnytsia Centre|Vinnytsia Mall|River Park)\"").Count < 3; i++)
             {
-                int drawn = Regex.Matches(screen, "- pin ").Count;
-                if (drawn > 0 && drawn == pins)
-                {
-                    break;
-                }
-                pins = drawn;
                 screen = app.Do("wait 0.25");
             }
             return app;
@@ -133,26 +126,32 @@ namespace LanreDex.Tests
         }
 
         [Fact]
-        public async Task AFavouriteAddedOnTheStationPageShowsOnTheFavouritesPageAndCanBeRemoved()
+        public async Task TheStarTogglesAFavouriteThatTheFavouritesPageShowsWithoutAPull()
         {
             await using var app = await SignedInAsync();
             Assert.Contains("Added to favorites", app.Do("tap River Park", "tap NativeStationInfoView", "wait 0.5", "tap FavoriteGrid"));
-            var favourites = app.Do("back", "wait 0.5", "tap GridStar", "wait 3.1", "tap refreshView", "wait 0.5");
+            // The customer's data follows the server, so the same star toggles back and the page needs no pull to refresh.
+            Assert.Contains("Removed from favorites", app.Do("wait 1.6", "tap FavoriteGrid"));
+            Assert.Contains("Added to favorites", app.Do("wait 1.6", "tap FavoriteGrid"));
+            var favourites = app.Do("back", "wait 0.5", "tap GridStar", "wait 0.5");
             Assert.Contains("Label \"River Park\"", favourites);
 
             Assert.Contains("Removed from favorites", app.Do("tap River Park", "wait 0.5", "tap FavoriteGrid"));
-            var after = app.Do("back", "wait 3.1", "tap refreshView", "wait 0.5");
+            var after = app.Do("back", "wait 0.5");
             Assert.Contains("Label \"Vinnytsia Centre\"", after);
             Assert.DoesNotContain("Label \"River Park\"", after);
         }
 
         [Fact]
-        public async Task AScannedStationCodeOpensItsPageAndAForeignCodeIsRefused()
+        public async Task AScannedStationCodeOpensItsPageAndAForeignOrUnknownCodeIsRefused()
         {
             await using var app = await SignedInAsync();
             app.Do("tap MenuIcon_Clicked", "wait 1.6", "tap GridQR");
             Assert.Contains("[alert] The scanned code is not a station", app.Do("scan hello world"));
-            var station = app.Do("answer OK", "wait 0.6", "scan https://stations.example/karta_zapravok?stationId=2", "wait 0.5");
+            // A station the server does not know loads nothing, and the scanner goes on.
+            var printed = AppSession.Printed(() => Assert.Contains("== QRScanPage", app.Do("answer OK", "wait 0.6", "scan https://stations.example/karta_zapravok?stationId=99", "wait 0.5")));
+            Assert.DoesNotContain("crash:", printed);
+            var station = app.Do("scan https://stations.example/karta_zapravok?stationId=2", "wait 0.5");
             Assert.Contains("Label#TopGridItem \"Vinnytsia Mall\"", station);
         }
 

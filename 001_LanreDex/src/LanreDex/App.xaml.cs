@@ -550,9 +550,14 @@ namespace LanreDex
             {
                 try
                 {
-                    var sessions = await DataManager.GetActiveChargingSessions(CustomerData.Id);
-                    ChargingSessions = new ConcurrentQueue<ChargingSessionData>(sessions ?? new List<ChargingSessionData>());
-                    RaiseChargingSessionsUpdated();
+                    var sessions = await DataManager.GetActiveChargingSessions(CustomerData.Id) ?? new List<ChargingSessionData>();
+                    // The pages hear of it only when the list itself changed: each menu appearance runs this.
+                    bool changed = !sessions.Select(s => s.Id).SequenceEqual(ChargingSessions.Select(s => s.Id));
+                    ChargingSessions = new ConcurrentQueue<ChargingSessionData>(sessions);
+                    if (changed)
+                    {
+                        RaiseChargingSessionsUpdated();
+                    }
                     foreach (var session in ChargingSessions)
                     {
                         if (!CancelUpdatingChargingSession.ContainsKey(session.Id))

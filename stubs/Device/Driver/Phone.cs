@@ -50,6 +50,7 @@ namespace LanreDex.Headless
         /// <summary>Launches the activity as Android would (its OnCreate on the main loop) and waits until idle.</summary>
         public static Phone Start(Func<Activity> makeActivity)
         {
+            System.Net.Http.HttpClient.DefaultProxy = Network;
             var phone = new Phone();
             DeviceScreen.Launch(makeActivity);
             phone.LastWasIdle = DeviceScreen.WaitIdle(phone.IdleTimeoutMs);
@@ -245,10 +246,11 @@ namespace LanreDex.Headless
             Settle();
         }
 
-        /// <summary>Switches the phone's network on or off, as both connectivity stand-ins report it.</summary>
+        /// <summary>Switches the phone's network on or off: both connectivity stand-ins report it, and no request leaves the phone while it is off.</summary>
         public void Net(string value)
         {
             bool on = ParseOnOff(value);
+            Network.IsOn = on;
             var connectivity = System.Type.GetType("Plugin.Connectivity.CrossConnectivity, Plugin.Connectivity", true).GetProperty("Current").GetValue(null);
             var access = System.Type.GetType("Xamarin.Essentials.NetworkAccess, Xamarin.Essentials", true);
             DeviceScreen.Run(() =>
@@ -257,6 +259,17 @@ namespace LanreDex.Headless
                 System.Type.GetType("Xamarin.Essentials.Connectivity, Xamarin.Essentials", true).GetProperty("NetworkAccess").SetValue(null, Enum.Parse(access, on ? "Internet" : "None"));
             });
             Settle();
+        }
+
+        /// <summary>The phone's network, as every HTTP request of the process sees it: while it is off, requests go to a closed local port and fail.</summary>
+        public static readonly NetworkSwitch Network = new NetworkSwitch();
+
+        public sealed class NetworkSwitch : System.Net.IWebProxy
+        {
+            public bool IsOn { get; set; } = true;
+            public System.Net.ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) => new Uri("http://127.0.0.1:9");
+            public bool IsBypassed(Uri host) => IsOn;
         }
 
         /// <summary>Scrolls the named ScrollView to its end (its Scrolled event fires).</summary>

@@ -41,6 +41,7 @@ namespace Norrivio.Chargers.FrontendCommon
     {
         private readonly HttpClient client;
         private readonly ConcurrentDictionary<string, string> markers = new ConcurrentDictionary<string, string>();
+        private CancellationTokenSource signedIn = new CancellationTokenSource();
 
         public DataManager(string baseUrl, CookieContainer cookies = null)
         {
@@ -90,11 +91,12 @@ namespace Norrivio.Chargers.FrontendCommon
                 request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
             }
             HttpResponseMessage response;
+            using var cancel = CancellationTokenSource.CreateLinkedTokenSource(token, signedIn.Token);
             try
             {
-                response = await client.SendAsync(request, token);
+                response = await client.SendAsync(request, cancel.Token);
             }
-            catch (Exception) when (!token.IsCancellationRequested)
+            catch (Exception) when (!cancel.IsCancellationRequested)
             {
                 IsConnected = false;
                 throw;
@@ -178,6 +180,9 @@ namespace Norrivio.Chargers.FrontendCommon
         {
             await Send(HttpMethod.Post, "api/logout");
             IsLoggedIn = false;
+            // A request still waiting (a long poll) ends with the session, so its late answer cannot sign the next one out.
+            signedIn.Cancel();
+            signedIn = new CancellationTokenSource();
         }
 
         public Task RestorePassword(string email, string language) =>
