@@ -23,9 +23,7 @@ namespace LanreDex.Tests
         {
             var session = new AppSession { Backend = await Backend.StartAsync() };
             // A new phone: its network on, no position yet, and none of an earlier test's stations or filter.
-            Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.Internet;
-            Plugin.Connectivity.CrossConnectivity.Current.IsConnected = true;
-            Phone.Network.IsOn = true;
+            Phone.SetNetwork(true);
             Plugin.Geolocator.CrossGeolocator.Current.CurrentPosition = null;
             App.CurrentPosition = null;
             App.AllStations.Clear();

@@ -600,8 +600,7 @@ namespace LanreDex
                     await BeginInvokeOnMainThreadAsync(() => ChargingSessionsUpdated?.Invoke());
                     if (!active)
                     {
-                        ChargingSessions = new ConcurrentQueue<ChargingSessionData>(ChargingSessions.Where(s => s.Id != sessionId));
-                        RaiseChargingSessionsUpdated();
+                        ForceEndChargingSession(sessionId);
                         // The session's payment has settled: the balances come fresh.
                         var customer = await DataManager.GetCustomerData();
                         Device.BeginInvokeOnMainThread(() => CustomerData = customer);

@@ -250,15 +250,18 @@ namespace LanreDex.Headless
         public void Net(string value)
         {
             bool on = ParseOnOff(value);
+            DeviceScreen.Run(() => SetNetwork(on));
+            Settle();
+        }
+
+        /// <summary>The phone's network on or off, as Net sets it; a new phone starts with it on.</summary>
+        public static void SetNetwork(bool on)
+        {
             Network.IsOn = on;
             var connectivity = System.Type.GetType("Plugin.Connectivity.CrossConnectivity, Plugin.Connectivity", true).GetProperty("Current").GetValue(null);
             var access = System.Type.GetType("Xamarin.Essentials.NetworkAccess, Xamarin.Essentials", true);
-            DeviceScreen.Run(() =>
-            {
-                connectivity.GetType().GetProperty("IsConnected").SetValue(connectivity, on);
-                System.Type.GetType("Xamarin.Essentials.Connectivity, Xamarin.Essentials", true).GetProperty("NetworkAccess").SetValue(null, Enum.Parse(access, on ? "Internet" : "None"));
-            });
-            Settle();
+            connectivity.GetType().GetProperty("IsConnected").SetValue(connectivity, on);
+            System.Type.GetType("Xamarin.Essentials.Connectivity, Xamarin.Essentials", true).GetProperty("NetworkAccess").SetValue(null, Enum.Parse(access, on ? "Internet" : "None"));
         }
 
         /// <summary>The phone's network, as every HTTP request of the process sees it: while it is off, requests go to a closed local port and fail.</summary>
