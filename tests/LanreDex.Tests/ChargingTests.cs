@@ -69,7 +69,7 @@ namespace LanreDex.Tests
         }
 
         [Fact]
-        public async Task ZeroKwhAndAReservationOverAnHourShowTheirChecks()
+        public async Task ZeroKwhAndAReservationOverAnHourShowTheirChecksAndStartOnlyWhatIsLeft()
         {
             await using var app = await SignedInAsync();
             OpenStation(app, 1);
@@ -80,6 +80,11 @@ namespace LanreDex.Tests
             app.Do("back");
             Scan(app, 1);
             Assert.Contains("[toast] This connector cannot be reserved", app.Do("tap ButtonReserv", "type EntryHours 2"));
+            Assert.Contains("[toast] Minutes not specified", app.Do("wait 1.6", "tap ButtonNext"));
+
+            // A refused 1 h 30 min leaves the minutes field's 5-minute default.
+            Assert.Contains("[toast] This connector cannot be reserved", app.Do("type EntryHours 1", "type EntryMinutes 30"));
+            Assert.Matches("Label#LabelLeftValue \"00:0(4:[0-9]{2}|5:00)\"", app.Do("wait 1.6", "tap ButtonNext", "wait 1"));
         }
 
         [Fact]

@@ -283,6 +283,7 @@ namespace LanreDex.Views
                     Shrek.ToastShort(Navigation, Res.ChargingResource.CannotReservePort);
                     EntryMinutes.Placeholder = "00";
                     curM = 0;
+                    curH = 0;
                 }
                 else
                 if ((curM + curH * 60) > 600)

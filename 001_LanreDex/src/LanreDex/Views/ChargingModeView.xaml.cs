@@ -647,6 +647,7 @@ namespace LanreDex.Views
                     Toast.ToastShort(Navigation, ChargingResource.CannotReservePort);
                     EntryMinutes.Placeholder = placeholderH;
                     curM = placeholderM;
+                    curH = 0;
                 }
                 else if ((curM + curH * 60) > 600)
                 {
