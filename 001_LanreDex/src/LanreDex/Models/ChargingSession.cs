@@ -582,9 +582,9 @@ namespace LanreDex.Models
                 if (ChargeTime == null)
                     return string.Empty;
                 TimeSpan t = ChargeTime < 0 ? TimeSpan.FromSeconds(0) : TimeSpan.FromSeconds((double)ChargeTime);
-                // TotalMinutes is not reduced by the hours, so 90 minutes shows as "01 h 90 m".
+                // With hours shown, only the remaining minutes follow, so 90 minutes shows as "01 h 30 m".
                 if ((int)t.TotalHours > 0)
-                    return ((int)t.TotalHours).ToString("D2") + " " + Resource.Texth + " " + ((int)t.TotalMinutes).ToString("D2") + " " + Resource.Textm;
+                    return ((int)t.TotalHours).ToString("D2") + " " + Resource.Texth + " " + t.Minutes.ToString("D2") + " " + Resource.Textm;
                 return ((int)t.TotalMinutes).ToString("D2") + " " + Resource.Textm;
             }
 
