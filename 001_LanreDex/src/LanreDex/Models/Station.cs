@@ -721,9 +721,9 @@ namespace LanreDex.Models
                     return Resource.TextBusy;
                 case "Reserved":
                     return Resource.TextReserved_;
-                case "Stop":
+                case nameof(PortStatusEnum.EmergencyStop):
                     return Resource.TextEmergencyStop;
-                case "Contruction":
+                case nameof(PortStatusEnum.Construction):
                     return "Contruction";
                 case "Disabled":
                     return Resource.TextUnknown;
@@ -765,7 +765,7 @@ namespace LanreDex.Models
         /// <summary>
         /// Restricted-access stations use the limited markers; others use the regular ones. The
         /// active marker is picked only for an available station whose first port reports
-        /// connected; a station with no ports, or a null Connected, throws here.
+        /// connected; a station with no ports, or a null Connected, gets a none marker.
         /// </summary>
         public BitmapDescriptor GetBitmapDescriptor()
         {
@@ -775,7 +775,7 @@ namespace LanreDex.Models
             {
                 if (Status == StationStatusEnum.Available.ToString())
                 {
-                    if (this.Ports.First().Connected.Value == true)
+                    if (this.Ports.FirstOrDefault()?.Connected == true)
                     {
                         temp = activeLimited;
                     }
@@ -793,7 +793,7 @@ namespace LanreDex.Models
             {
                 if (Status == StationStatusEnum.Available.ToString())
                 {
-                    if (this.Ports.First().Connected.Value == true)
+                    if (this.Ports.FirstOrDefault()?.Connected == true)
                     {
                         temp = activeMarker;
                     }
@@ -833,7 +833,7 @@ namespace LanreDex.Models
             {
                 if (Status == StationStatusEnum.Available.ToString())
                 {
-                    if (this.Ports.First().Connected.Value == true)
+                    if (this.Ports.FirstOrDefault()?.Connected == true)
                     {
                         temp = activeLimited;
                     }
@@ -851,7 +851,7 @@ namespace LanreDex.Models
             {
                 if (Status == StationStatusEnum.Available.ToString())
                 {
-                    if (this.Ports.First().Connected.Value == true)
+                    if (this.Ports.FirstOrDefault()?.Connected == true)
                     {
                         temp = activeDC;
                     }
@@ -888,7 +888,7 @@ namespace LanreDex.Models
             {
                 if (Status == StationStatusEnum.Available.ToString())
                 {
-                    if (this.Ports.First().Connected.Value == true)
+                    if (this.Ports.FirstOrDefault()?.Connected == true)
                     {
                         temp = activeLimited;
                     }
@@ -906,7 +906,7 @@ namespace LanreDex.Models
             {
                 if (Status == StationStatusEnum.Available.ToString())
                 {
-                    if (this.Ports.First().Connected.Value == true)
+                    if (this.Ports.FirstOrDefault()?.Connected == true)
                     {
                         temp = activeSelectedMarker;
                     }
