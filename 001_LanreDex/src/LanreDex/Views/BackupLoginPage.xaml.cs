@@ -32,11 +32,14 @@ namespace LanreDex.Views
         {
             try
             {
-                // The id is stored under the GlobalVariables.InstallationId key before the empty
-                // check, so an empty result also overwrites the stored value.
+                // The id is stored under the GlobalVariables.InstallationId key only when it is
+                // not empty, so an empty result keeps the stored value.
                 GlobalVariables.installationId = EnvironmentService.getInstallationId();
-                SettingsService.AddOrUpdateValue(GlobalVariables.InstallationId, GlobalVariables.installationId);
-                SettingsService.SaveValue(GlobalVariables.InstallationId, GlobalVariables.installationId);
+                if (!string.IsNullOrEmpty(GlobalVariables.installationId))
+                {
+                    SettingsService.AddOrUpdateValue(GlobalVariables.InstallationId, GlobalVariables.installationId);
+                    SettingsService.SaveValue(GlobalVariables.InstallationId, GlobalVariables.installationId);
+                }
                 // On an empty id, the value read back from settings is used instead.
                 if (string.IsNullOrEmpty(GlobalVariables.installationId))
                 {
