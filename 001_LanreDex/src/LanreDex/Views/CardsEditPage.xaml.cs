@@ -192,7 +192,7 @@ namespace LanreDex.Views
             // opens from the main menu.
             if (activeSessions.Count == 1)
             {
-                var session = App.ChargingSessions.FirstOrDefault();
+                var session = activeSessions.FirstOrDefault();
                 // If parsing fails, status keeps the enum's default value and goes through the
                 // switch like any other value.
                 Enum.TryParse(session?.Status, out ChargingSessionStatusEnum status);
@@ -312,12 +312,10 @@ namespace LanreDex.Views
             }
 
             string[] settings = App.CustomerData?.Settings?.Split(',');
-            List<SettingEnum> enums = new List<SettingEnum>();
+            List<string> enums = settings?.Where(s => !string.IsNullOrEmpty(s) && s != SettingEnum.RM.ToString()).ToList() ?? new List<string>();
             if (PickerRefundMethod.SelectedIndex == 1)
             {
-                if (settings != null)
-                    if (!settings.Contains(SettingEnum.RM.ToString()))
-                        enums.Add(SettingEnum.RM);
+                enums.Add(SettingEnum.RM.ToString());
                 LabelRefundDiscription.Text = MenuResource.RefondToAccountDiscription + "." + Environment.NewLine + MenuResource.SettingAppliesToAllCards;
             }
             else
