@@ -185,8 +185,7 @@ namespace LanreDex.Views
 
             if (PickerRefundMethod.SelectedIndex == 1)
             {
-                if (settings == null || !settings.Contains(SettingEnum.RM.ToString()))
-                    newSettings.Add(SettingEnum.RM);
+                newSettings.Add(SettingEnum.RM);
                 LabelRefundDiscription.Text = MenuResource.RefondToAccountDiscription + "." + Environment.NewLine + MenuResource.SettingAppliesToAllCards;
             }
             else
@@ -295,7 +294,7 @@ namespace LanreDex.Views
 
             if (sessions.Count == 1)
             {
-                var session = App.ChargingSessions.FirstOrDefault();
+                var session = sessions.FirstOrDefault();
                 // When Status is null or does not parse, status keeps the enum default. Only
                 // ReservationStarted opens the reservation page, and every other value opens
                 // ChargingProcessView.
