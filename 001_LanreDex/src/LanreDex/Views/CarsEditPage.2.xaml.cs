@@ -116,6 +116,7 @@ namespace LanreDex.Views
                     carData.Model = PickerModel.SelectedItem?.ToString();
                     PickerYear.ItemsSource = GetYears();
                     PickerYear.SelectedIndex = 0;
+                    carData.BatteryCapacity = PickerYear.SelectedItem == null ? (double?)null : double.Parse(PickerYear.SelectedItem.ToString());
 
                 }
 
