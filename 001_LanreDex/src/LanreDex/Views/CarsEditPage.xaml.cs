@@ -110,7 +110,7 @@ namespace LanreDex.Views
             // sessions list from the main menu.
             if (session.Count == 1)
             {
-                var session2 = App.ChargingSessions.FirstOrDefault();
+                var session2 = session.FirstOrDefault();
                 ChargingSessionStatusEnum state;
                 // If the status is null or not an enum name, state keeps the enum's default value
                 // and lands in whichever case matches it.
@@ -160,12 +160,14 @@ namespace LanreDex.Views
             {
                 if (!String.IsNullOrEmpty(existCar.Brand))
                 {
-                    // The saved brand and model must both exist in the fetched lists; First throws
-                    // InvalidOperationException otherwise.
+                    // The saved brand must exist in the fetched list; First throws
+                    // InvalidOperationException otherwise. A missing model leaves no model selected
+                    // and the saved model in the car data.
                     PickerBrand.SelectedItem = brands.First(b => b.Brand == existCar.Brand);
                     curModelDic = brands.Where(b => b.Brand == existCar.Brand).Select(b => b.Models).First();
                     PickerModel.ItemsSource = new List<string>(curModelDic.Select(m => m.Name));
-                    PickerModel.SelectedItem = curModelDic.First(m => m.Name == existCar.Model).Name;
+                    PickerModel.SelectedItem = curModelDic.FirstOrDefault(m => m.Name == existCar.Model)?.Name;
+                    carData.Model = existCar.Model;
                     PickerYear.SelectedItem = existCar.BatteryCapacity;
                 }
 
@@ -285,7 +287,7 @@ namespace LanreDex.Views
             // straight away.
             var brandSelectedItem = (CarBaseInfo.CarBrand)PickerBrand.SelectedItem;
             curModelDic = (brandSelectedItem)?.Models;
-            PickerModel.ItemsSource = new List<string>(curModelDic.Select(m => m.Name));
+            PickerModel.ItemsSource = new List<string>(curModelDic?.Select(m => m.Name) ?? Enumerable.Empty<string>());
             LabelPickerBrand.Text = brandSelectedItem?.Brand;
             if (PickerModel.ItemsSource.Count > 0)
             {
