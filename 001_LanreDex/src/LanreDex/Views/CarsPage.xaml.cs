@@ -134,6 +134,7 @@ namespace LanreDex.Views
 
             // Subscribes and then calls the handler once, so the badge is correct before the first
             // event. OnDisappearing removes the handler.
+            App.ChargingSessionsUpdated -= App_ChargingSessionsUpdated;
             App.ChargingSessionsUpdated += App_ChargingSessionsUpdated;
             App_ChargingSessionsUpdated();
 
@@ -534,7 +535,7 @@ namespace LanreDex.Views
 
             if (session.Count == 1)
             {
-                ChargingSessionData sessionData = App.ChargingSessions.FirstOrDefault();
+                ChargingSessionData sessionData = session.FirstOrDefault();
                 ChargingSessionStatusEnum status;
                 // If the status does not parse, status keeps the enum's zero value. Any status
                 // other than ReservationStarted opens ChargingProcessView.
