@@ -289,6 +289,7 @@ namespace LanreDex.Views
                 if ((curM + curH * 60) > 600)
                 {
                     Shrek.ToastShort(Navigation, Res.ChargingResource.Charge10Hours);
+                    curM = 0;
                     EntryHours.Placeholder = "00";
                     curH = 0;
                     EntryMinutes.Text = string.Empty;
