@@ -131,7 +131,9 @@ namespace LanreDex.Views
             {
                 case 1:
                     {
-                        var activeSession = App.ChargingSessions.FirstOrDefault();
+                        var activeSession = App.ChargingSessions.FirstOrDefault(s => !(s.IdleTariffId != null
+                                        && s.IdleStartDate == null
+                                        && s.Status == ChargingSessionStatusEnum.SessionDone.ToString()));
                         ChargingSessionStatusEnum status;
 
                         // A null or unknown Status leaves status at the enum's zero value.
