@@ -98,7 +98,7 @@ namespace LanreDex.Views
                 // the parse only sees text that is not blank and has no letters.
                 anyLetter = text.Any(c => Char.IsLetter(c));
             }
-            if (chargingMode == ChargingMode.Kilowatt && (String.IsNullOrWhiteSpace(EntryKW.Text) || anyLetter || Int16.Parse(EntryKW.Text) == 0))
+            if (chargingMode == ChargingMode.Kilowatt && (String.IsNullOrWhiteSpace(EntryKW.Text) || anyLetter || !Int16.TryParse(EntryKW.Text, out short kwValue) || kwValue == 0))
             {
                 Toast.ToastShort(Navigation, Res.ChargingResource.KwNotSpecified);
                 return false;
@@ -130,8 +130,8 @@ namespace LanreDex.Views
                 // The minimum payment is taken from the first run of digits in the tariff
                 // description. For example, "min 50 UAH" gives 50. This value is later compared
                 // with the main balance when the user chooses to charge only the remaining amount.
-                string tmpstr = Regex.Match(currentTariff.Description, @"\d+").Value;
-                paymParagrah = Int32.Parse(tmpstr);
+                string tmpstr = Regex.Match(currentTariff.Description ?? "", @"\d+").Value;
+                Int32.TryParse(tmpstr, out paymParagrah);
 
                 if (lastSession != null)
                 {
@@ -594,9 +594,8 @@ namespace LanreDex.Views
                         }
                     }
 
-                    // Reaching this line requires selectedCard to have been found by the lookup
-                    // above.
-                    if ((OptionType)selectedCard.Option == OptionType.WriteCard4)
+                    // When the lookup above found no option, LiqPay is used.
+                    if (selectedCard != null && (OptionType)selectedCard.Option == OptionType.WriteCard4)
                     {
                         paymentService = PaymentServiceEnum.MonoPay;
                         Console.WriteLine("paymentService: " + paymentService);
