@@ -162,7 +162,7 @@ namespace LanreDex.Views
             TimeChargers.BorderWidth = 0;
             KWChargers.Opacity = 0.7;
             FreeChargers.Opacity = 1;
-            TimeChargers.Opacity = 0;
+            TimeChargers.Opacity = 0.7;
 
             // Picker item 0 is the "not selected" entry added in OnAppearing and cars follow in
             // list order, so picker index i maps to Cars[i - 1].
@@ -656,6 +656,7 @@ namespace LanreDex.Views
                     Toast.ToastShort(Navigation, ChargingResource.Charge10Hours);
                     EntryMinutes.Placeholder = placeholderH;
                     curM = placeholderM;
+                    curH = 0;
                 }
                 else if (Convert.ToInt32(time) < 10 && Convert.ToInt32(time) >= 0)
                 {
