@@ -134,6 +134,13 @@ namespace LanreDex.Views
                     // not match a case falls through to default.
                     var status = App.ParseEnum<ChargingSessionStatusEnum>(ChargingSession.Status, null);
 
+                    if (status != ChargingSessionStatusEnum.SessionIdle)
+                    {
+                        GridIdleInfo.IsVisible = false;
+                        ButtonNextGridIdle.IsVisible = false;
+                    }
+                    StackLayoutPersents.IsVisible = true;
+
                     switch (status)
                     {
                         // Waiting for payment verification: only the instructions and the purse
