@@ -360,14 +360,15 @@ namespace LanreDex.Views
             ChargingDataTypeCarousel.ItemsSource = ChargingDatas;
         }
         /// <summary>
-        /// Polls once a second. Only the Finished state ends the loop, and it closes the page
-        /// first; every other state just waits.
+        /// Polls once a second. Only the Finished state or cancellation ends the loop; Finished
+        /// closes the page first, and every other state just waits.
         /// </summary>
         private async Task ChargeTime()
         {
-            if (!chargeTimerCancelSource.IsCancellationRequested)
+            var token = chargeTimerCancelSource.Token;
+            if (!token.IsCancellationRequested)
             {
-                while (true)
+                while (!token.IsCancellationRequested)
                 {
                     if (chargingSessionData.StateOfChargingStation == ChargingSessionState.Charging)
                     {
