@@ -88,10 +88,15 @@ namespace LanreDex.Views
 
         /// <summary>
         /// Returning true consumes the hardware back press, so the platform does not pop the page.
-        /// The main menu opens instead.
+        /// When opened from the map the page is popped as with the back icon; otherwise the main menu opens.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
+            if (isFromMap)
+            {
+                Device.BeginInvokeOnMainThread(async () => await App.PopAsync());
+                return true;
+            }
             App.OpenMainMenu();
 
             return true;
@@ -384,7 +389,7 @@ namespace LanreDex.Views
             });
             if (activeSessions.Count == 1)
             {
-                var data = App.ChargingSessions.FirstOrDefault();
+                var data = activeSessions.FirstOrDefault();
                 // If Status is null or cannot be parsed, parseStats gets the enum's zero value.
                 // Every status except ReservationStarted opens ChargingProcessView.
                 Enum.TryParse(data?.Status, out ChargingSessionStatusEnum parseStats);
@@ -424,7 +429,7 @@ namespace LanreDex.Views
                     App.CustomerData = customerData;
                     if (App.CustomerData?.Favorites != null)
                     {
-                        SetFavoriteStations();
+                        Refresh();
                     }
                 }
                 
