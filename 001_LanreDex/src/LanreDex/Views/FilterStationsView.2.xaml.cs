@@ -24,7 +24,7 @@ namespace LanreDex.Views
             sessions2.RemoveAll(s => (s.IdleTariffId != null && s.IdleStartDate == null && s.Status == ChargingSessionStatusEnum.SessionDone.ToString()));
             if (sessions2.Count == 1)
             {
-                var page = App.ChargingSessions.FirstOrDefault();
+                var page = App.ChargingSessions.FirstOrDefault(s => !(s.IdleTariffId != null && s.IdleStartDate == null && s.Status == ChargingSessionStatusEnum.SessionDone.ToString()));
                 ChargingSessionStatusEnum status;
                 // A null or unparsable status leaves status at the enum's zero value.
                 Enum.TryParse(page?.Status, out status);
