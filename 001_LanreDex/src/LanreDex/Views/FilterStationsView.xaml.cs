@@ -222,9 +222,9 @@ namespace LanreDex.Views
         {
             // The value is rounded to whole metres and then shown in km without decimals, for
             // example 12400.7 becomes 12401 and shows as "12".
-            String Meters = string.Format("{0:F0}", Math.Round(double.Parse(e.NewValue.ToString(), CultureInfo.InvariantCulture)) / 1000);
+            String Meters = string.Format("{0:F0}", Math.Round(e.NewValue) / 1000);
             LabelDist.Text = Meters + " " + Resource.KM;
-            MapManager.GpsRange = Math.Round(double.Parse(e.NewValue.ToString(), CultureInfo.InvariantCulture), 0);
+            MapManager.GpsRange = Math.Round(e.NewValue, 0);
             // The radius is saved on every change, not when the screen closes like the filter
             // settings. The flag marks the nearest-stations data for refresh.
             App.SetProperty("GpsRange", MapManager.GpsRange);
@@ -301,7 +301,7 @@ namespace LanreDex.Views
             }
             foreach (KeyValuePair<PortTypeEnum, Switch> keyValuePair in this.portTypeSwitches)
             {
-                if (((Switch)sender).IsToggled != this.localFilterSettings.PortTypes.Contains(keyValuePair.Key))
+                if (keyValuePair.Value == sender && ((Switch)sender).IsToggled != this.localFilterSettings.PortTypes.Contains(keyValuePair.Key))
                 {
                     if (((Switch)sender).IsToggled)
                     {
@@ -369,7 +369,7 @@ namespace LanreDex.Views
             }
             foreach (KeyValuePair<PowerSupplyEnum, Switch> keyValuePair in this.capacitySwitches)
             {
-                if (((Switch)sender).IsToggled != this.localFilterSettings.CapacityTypes.Contains(keyValuePair.Key))
+                if (keyValuePair.Value == sender && ((Switch)sender).IsToggled != this.localFilterSettings.CapacityTypes.Contains(keyValuePair.Key))
                 {
                     if (((Switch)sender).IsToggled)
                     {
