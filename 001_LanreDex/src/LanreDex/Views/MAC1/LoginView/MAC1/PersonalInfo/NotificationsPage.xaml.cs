@@ -191,7 +191,7 @@ namespace LanreDex.Views.MAC1.LoginView.MAC1.PersonalInfo
             // list in the main menu.
             if (result.Count == 1)
             {
-                var session = App.ChargingSessions.FirstOrDefault();
+                var session = result.FirstOrDefault();
                 ChargingSessionStatusEnum status;
                 // If parsing fails, status keeps the enum's default value.
                 Enum.TryParse(session?.Status, out status);
