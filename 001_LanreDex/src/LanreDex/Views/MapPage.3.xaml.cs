@@ -54,7 +54,7 @@ namespace LanreDex.Views
                 station.CopyParams(item);
                 stations.Add(station);
             };
-            ListViewActiveSessions.BackgroundColor = Color.Transparent;
+            Device.BeginInvokeOnMainThread(() => ListViewActiveSessions.BackgroundColor = Color.Transparent);
             // Lowercased and trimmed once here, so input made only of spaces counts as empty and
             // takes the branch that hides the list.
             string searchString = SearchFuel.Text.ToLower().Trim();
