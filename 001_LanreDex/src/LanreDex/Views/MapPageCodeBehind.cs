@@ -35,7 +35,7 @@ namespace LanreDex.Views
 
             // Blocks until StationPinClicked has finished, so a pin rebuilt mid-selection sees the
             // final selectedPin; StationPinClicked resets this event at its start and sets it
-            // again only on success.
+            // again when it finishes.
             selectedMarkerEvent.WaitOne();
 
 			bool isSelected = false;
@@ -238,7 +238,7 @@ namespace LanreDex.Views
 
             // Applying ?. to MapStations does not protect the foreach; a null Pins collection
             // still throws here.
-            foreach (var pin in MapStations?.Pins)
+            foreach (var pin in MapStations?.Pins.ToList())
             {
                 var resLatitude = Math.Round(Math.Abs(pin.Position.Latitude - latitude), 6);
                 var resLongitude = Math.Round(Math.Abs(pin.Position.Longitude - longtitude), 6);
@@ -297,8 +297,7 @@ namespace LanreDex.Views
 
         /// <summary>
         /// Selection flow. The previously selected pin gets its normal icon and ZIndex 1 back.
-        /// Tapping the already selected station clears the selection and returns early, without
-        /// setting selectedMarkerEvent again.
+        /// Tapping the already selected station clears the selection and returns early.
         /// </summary>
         private async void StationPinClicked(Pin pin)
         {
@@ -306,8 +305,7 @@ namespace LanreDex.Views
             {
                 bool connectQuastion = false;
                 await App.CheckInternetConnection();
-                // Holds back AddStationPin until this selection finishes. On the early-return and
-                // exception paths the event stays reset.
+                // Holds back AddStationPin until this selection finishes.
                 selectedMarkerEvent.Reset();
                 if (selectedPin != null)
                 {
@@ -340,6 +338,7 @@ namespace LanreDex.Views
                     if (currentSelectedStation.PlaceId == clickedStation.PlaceId)
                     {
                         selectedPin = null;
+                        selectedMarkerEvent.Set();
                         return;
                     }
                 }
@@ -415,6 +414,7 @@ namespace LanreDex.Views
             }
             catch (Exception ex)
             {
+                selectedMarkerEvent.Set();
                 Crashes.TrackError(ex);
             }
         }
@@ -738,11 +738,10 @@ namespace LanreDex.Views
             List<ChargingSession> tmpSessions = JsonConvert.DeserializeObject<List<ChargingSession>>(JsonConvert.SerializeObject(App.ChargingSessions));
             // Hides finished sessions that have an idle tariff but never started idling.
             tmpSessions.RemoveAll(s => s.IdleTariffId != null && s.IdleStartDate == null && s.Status == ChargingSessionStatusEnum.SessionDone.ToString());
-            // With exactly one remaining session it opens directly. The session itself is still
-            // taken from the unfiltered App.ChargingSessions.
+            // With exactly one remaining session it opens directly.
             if (tmpSessions.Count == 1)
             {
-                ChargingSessionData currentChargingSession = App.ChargingSessions.FirstOrDefault();
+                ChargingSessionData currentChargingSession = tmpSessions.FirstOrDefault();
                 // If the status is null or does not parse, sessionState is left at the default and
                 // the charging view opens.
                 Enum.TryParse(currentChargingSession?.Status, out ChargingSessionStatusEnum sessionState);
