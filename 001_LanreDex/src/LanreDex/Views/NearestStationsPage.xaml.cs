@@ -100,6 +100,11 @@ namespace LanreDex.Views
                 }
                 if (!App.CurrentPosition.HasValue)
                 {
+                    if (isLoading)
+                    {
+                        await Navigation.PopAllPopups();
+                        isLoading = false;
+                    }
                     return;
                 }
                 // When the current position equals this fixed coordinate, no list is built and
@@ -386,6 +391,7 @@ namespace LanreDex.Views
                                                DistanceMap.GetDistance(App.CurrentPosition.Value.Latitude, App.CurrentPosition.Value.Longitude,
                                                (double)item.Latitude, (double)item.Longitude).ToString();
                                         ((Models.Station)item).DistanceStr = DistanceMap.GetKilometers(((Models.Station)item).Distance);
+                                        grid.Children.Add(CreateStationWidget(item));
                                         StackViewFuel.Children.Add(grid);
                                     }
                                     else
@@ -396,6 +402,7 @@ namespace LanreDex.Views
                                     }
                                 }
                             }
+                            break;
                         }                       
                     }
                     // After the first full pass, later calls only refresh existing rows until
@@ -638,7 +645,7 @@ namespace LanreDex.Views
             // list is opened from the main menu.
             if (session.Count == 1)
             {
-                var data = App.ChargingSessions.FirstOrDefault();
+                var data = session.FirstOrDefault();
                 // If Status does not parse, the value is the enum's zero value and the switch
                 // proceeds with it.
                 Enum.TryParse(data?.Status, out ChargingSessionStatusEnum chargingSessionStatus);
@@ -680,9 +687,13 @@ namespace LanreDex.Views
                     var station = stations?.FirstOrDefault(s => s.Id == item?.Id);
                     if (station != null)
                     {
-                        for (int i = 0; i < station.Ports.Count; i++)
+                        for (int i = 0; i < item.Ports.Count; i++)
                         {
                             var updatedStationPort = station.Ports.FindIndex(p => p.Id == item.Ports[i].Id);
+                            if (updatedStationPort == -1)
+                            {
+                                continue;
+                            }
                             var newStationPort = station.Ports[updatedStationPort];
                             // A port whose status differs from the cached copy refreshes that
                             // station's row, carrying over the cached distance strings.
