@@ -216,7 +216,7 @@ namespace LanreDex.Views
             activeSessions.RemoveAll(s => s.IdleTariffId != null && s.IdleStartDate == null && s.Status == ChargingSessionStatusEnum.SessionDone.ToString());
             if (activeSessions.Count == 1)
             {
-                ChargingSessionData chargingSessionData = App.ChargingSessions.FirstOrDefault();
+                ChargingSessionData chargingSessionData = activeSessions.FirstOrDefault();
                 // On a null or unrecognised status, TryParse leaves statusx at the enum's zero
                 // value.
                 Enum.TryParse(chargingSessionData?.Status, out ChargingSessionStatusEnum statusx);
