@@ -432,7 +432,7 @@ namespace LanreDex.Views
 
             if (ses.Count == 1)
             {
-                var ses1 = App.ChargingSessions.FirstOrDefault();
+                var ses1 = App.ChargingSessions.FirstOrDefault(s => s.Id == ses[0].Id);
 
                 ChargingSessionStatusEnum newStatus;
 
