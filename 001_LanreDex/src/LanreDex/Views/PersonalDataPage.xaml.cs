@@ -200,7 +200,7 @@ namespace LanreDex.Views
             // sessions list instead.
             if (activeSessions.Count == 1)
             {
-                var chargingSessionData = App.ChargingSessions.FirstOrDefault();
+                var chargingSessionData = App.ChargingSessions.FirstOrDefault(s => !(s.IdleTariffId != null && s.IdleStartDate == null && s.Status == ChargingSessionStatusEnum.SessionDone.ToString()));
                 // If Status is null or not an enum name, chargingStatus keeps the enum's zero
                 // value.
                 Enum.TryParse(chargingSessionData?.Status, out ChargingSessionStatusEnum chargingStatus);
