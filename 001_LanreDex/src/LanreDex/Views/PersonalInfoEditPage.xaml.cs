@@ -126,6 +126,10 @@ namespace LanreDex.Views
 
         private void SetTownPicker()
         {
+            if (EntryTown.Items.Count > 0)
+            {
+                return;
+            }
             var townfileName = "LanreDex.Assets.towns_ua.txt";
             Assembly assembly = typeof(RegNextPage).GetTypeInfo().Assembly;
             // Only SK gets its own town list. Every other country falls back to the ua list.
@@ -214,10 +218,10 @@ namespace LanreDex.Views
                 }
 
                 bool birthDate = localBirthDay != App.CustomerData.BirthDate;
-                bool firstName = EntryFirstName.Text != App.CustomerData.FirstName;
+                bool firstName = EntryFirstName.Text != (App.CustomerData.CustomerType == CustomerTypeEnum.Organization.ToString() ? App.CustomerData.OrganizationName : App.CustomerData.FirstName);
                 bool lastName = EntryLastName.Text != App.CustomerData.LastName;
                 bool town = EntryTown.SelectedItem.ToString() != App.CustomerData.Town;
-                bool address = EntryAddress.Text != App.CustomerData.Address;
+                bool address = EntryAddress.Text != null && EntryAddress.Text != App.CustomerData.Address;
                 bool sex = localSex != App.CustomerData.Sex;
 
                 // if none of these are true, return false
@@ -412,7 +416,10 @@ namespace LanreDex.Views
             ChangeColorsUnFocusedEntry(LabelAddress, EntryAddress, App.CustomerData.Address);
             // Save does not read EntryAddress, so the address reaches localCustomerData only
             // through this handler.
-            localCustomerData.Address = EntryAddress.Text;
+            if (EntryAddress.Text != null)
+            {
+                localCustomerData.Address = EntryAddress.Text;
+            }
         }
 
         private void DateLabel_Tapped(object sender, EventArgs e)
