@@ -324,7 +324,7 @@ namespace LanreDex.Views
             // sessions list through the main menu.
             if (_activeSessions.Count == 1)
             {
-                ChargingSessionData sessionData = App.ChargingSessions.FirstOrDefault();
+                ChargingSessionData sessionData = _activeSessions.FirstOrDefault();
                 ChargingSessionStatusEnum status;
                 // A null or unrecognised status leaves status at the enum's default value, which
                 // picks the case for that value or falls to the default branch.
