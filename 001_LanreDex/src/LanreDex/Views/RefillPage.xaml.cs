@@ -545,7 +545,8 @@ namespace LanreDex.Views
             // through the main menu.
             if (sessions.Count == 1)
             {
-                var item = App.ChargingSessions.FirstOrDefault();
+                var item = App.ChargingSessions.FirstOrDefault(s => !(s.IdleTariffId != null && s.IdleStartDate == null &&
+                       s.Status == ChargingSessionStatusEnum.SessionDone.ToString()));
                 ChargingSessionStatusEnum status;
                 Enum.TryParse(item?.Status, out status);
                 switch (status)
