@@ -327,7 +327,7 @@ namespace LanreDex.Views
             // label is exactly #CC4f49, so any handler that flags an error must use that same
             // colour or this gate will not close. The button opens only when every check here
             // passes, including the licence switch and a picked country.
-            if (LabelEmail.TextColor != Color.FromHex("#CC4f49") && LabelPass.TextColor != Color.FromHex("#CC4f49") && EntryEmail.Text != null && EntryEmail.Text.Length > 3 && LabelPassRepeat.TextColor != Color.FromHex("#CC4f49") && LabelEntryPhone.TextColor != Color.FromHex("#CC4f49") && LabelFirstName.TextColor != Color.FromHex("#CC4f49") && LabelLastName.TextColor != Color.FromHex("#CC4f49") && EntryEmail.Text != string.Empty && EntryPassword.Text != string.Empty && EntryPasswordRepeat.Text != string.Empty && isNameReady && isLastNameReady && isPhoneReady && PickerCountry.SelectedIndex >= 0 && checkLegal.IsToggled == true)
+            if (LabelEmail.TextColor != Color.FromHex("#CC4f49") && LabelPass.TextColor != Color.FromHex("#CC4f49") && EntryEmail.Text != null && EntryEmail.Text.Length > 3 && LabelPassRepeat.TextColor != Color.FromHex("#CC4f49") && LabelEntryPhone.TextColor != Color.FromHex("#CC4f49") && LabelFirstName.TextColor != Color.FromHex("#CC4f49") && LabelLastName.TextColor != Color.FromHex("#CC4f49") && EntryEmail.Text != string.Empty && !string.IsNullOrEmpty(EntryPassword.Text) && !string.IsNullOrEmpty(EntryPasswordRepeat.Text) && isNameReady && isLastNameReady && isPhoneReady && PickerCountry.SelectedIndex >= 0 && checkLegal.IsToggled == true)
             {
                 ButtonContinue.IsEnabled = true;
                 ButtonContinue.Opacity = 1;
