@@ -176,7 +176,8 @@ namespace LanreDex.Views
 		{
 			// The end date is inclusive: one day is added so sessions on that day are searched
 			// too, e.g. an end of 05.03 searches up to the start of 06.03.
-			List<ChargingSessionData> chargingSessionDatas = await App.RunTaskWithDelay(App.DataManager.SearchChargingSessions(dateStart, dateEnd.Value.AddDays(1)));
+			List<ChargingSessionData> chargingSessionDatas = await App.RunTaskWithDelay(App.DataManager.SearchChargingSessions(dateStart, dateEnd?.AddDays(1)));
+			this.chargingSessions = null;
 
 			if (chargingSessionDatas?.Count > 0)
 			{

@@ -452,6 +452,7 @@ namespace LanreDex.Views
         private void RefreshData()
         {
             List<ChargingSession> chargingSessionsForPeriod = GetChargingSessionsForAnyDate();
+            chargingSessionsForDate = new List<ChargingSession>();
             if ((chargingSessionsForPeriod != null && chargingSessionsForPeriod.Count != 0))
             {
                 chargingSessionsForPeriod.RemoveAll(cs =>
