@@ -165,9 +165,9 @@ namespace LanreDex.Views {
 
 		async Task StartTimer() {
 
-			// Polls every 2.5 s until cancelled. The empty catch also absorbs the cancellation
-			// thrown by Task.Delay, after which the loop condition ends it. When offline it only
-			// waits.
+			// Polls every 2.5 s until cancelled. The catch also absorbs the cancellation
+			// thrown by Task.Delay, after which the loop condition ends it. Other errors are
+			// reported and followed by the same wait. When offline it only waits.
 			while (!cancelTimer.IsCancellationRequested) {
 				try {
 					if (App.DataManager.IsConnected) {
@@ -200,7 +200,12 @@ namespace LanreDex.Views {
 					}
 
 					await Task.Delay(2500, cancelTimer.Token);
-				} catch { }
+				} catch (Exception exc) {
+					if (!cancelTimer.IsCancellationRequested) {
+						Crashes.TrackError(exc);
+						await Task.Delay(2500, cancelTimer.Token).ContinueWith(_ => { });
+					}
+				}
 			}
 		}
 
