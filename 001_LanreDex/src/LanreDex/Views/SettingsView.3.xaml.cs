@@ -113,7 +113,7 @@ namespace LanreDex.Views
             aSessions.RemoveAll(s => s.IdleTariffId.HasValue && s.IdleStartDate == null && s.Status == ChargingSessionStatusEnum.SessionDone.ToString());
             if (aSessions.Count == 1)
             {
-                var session = App.ChargingSessions.FirstOrDefault();
+                var session = App.ChargingSessions.FirstOrDefault(s => !(s.IdleTariffId.HasValue && s.IdleStartDate == null && s.Status == ChargingSessionStatusEnum.SessionDone.ToString()));
                 // If Status is null or not an enum member name, status keeps the enum's default
                 // value and the switch is reached with that.
                 Enum.TryParse(session?.Status, out ChargingSessionStatusEnum status);
