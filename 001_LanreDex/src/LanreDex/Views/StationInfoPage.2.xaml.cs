@@ -106,6 +106,9 @@ namespace LanreDex.Views
                 
                 LabelReserv.Opacity = 0.25;
                 ButtonReserv.IsEnabled = false;
+
+                LabelStartGuestCharge.Opacity = 1;
+                LabelStartGuestCharge.IsEnabled = true;
             }
             else
             {
@@ -429,7 +432,7 @@ namespace LanreDex.Views
                                 rulesPage.PortId = (int)port.Id;
                                 // IdleTariffId being non-null does not guarantee IdleTariff is
                                 // loaded. Description is read from IdleTariff.
-                                if (port.IdleTariffId != null)
+                                if (port.IdleTariffId != null && port.IdleTariff != null)
                                     rulesPage.IdlePrice = port.IdleTariff.Description;
                                 rulesPage.SetResource();
                                 await Navigation.PushPopupAsync(rulesPage);
@@ -463,7 +466,7 @@ namespace LanreDex.Views
                                     var rulesPage = new RulesPopUp(ChargingResource.Tariff + "\n\n" + port.Name + " - " + ReplaceConverter.GetTranslationPortType(App.ParseEnum<PortTypeEnum>(port.PortType)
                                                 .ToString()), priceItems);
                                     rulesPage.PortId = (int)port.Id;
-                                    if (port.IdleTariffId != null)
+                                    if (port.IdleTariffId != null && port.IdleTariff != null)
                                         rulesPage.IdlePrice = port.IdleTariff.Description;
                                     rulesPage.SetResource();
                                     await Navigation.PushPopupAsync(rulesPage);
