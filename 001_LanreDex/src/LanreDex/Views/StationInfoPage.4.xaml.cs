@@ -101,7 +101,7 @@ namespace LanreDex.Views
                     // A charging price of exactly 0 shows the localized "free" text; any other
                     // value shows "price currency/kWh", for example "0.25 USD/kWh".
                     CellTariff.Text = station.Ports[selectedPortIndex].Tariff?.Price == 0 ? LanreDex.Res.ChargingResource.Free : station.Ports[selectedPortIndex].Tariff.Price.ToString() + " " + valuta + "/" + ChargingResource.kWh;
-                    CellReservTariff.Text = station.Ports[selectedPortIndex].ReservationTariff?.Price == 0 ? LanreDex.Res.ChargingResource.Free : station.Ports[selectedPortIndex].ReservationTariff.Price.ToString() + " " + valuta + "/" + ChargingResource.mm;
+                    CellReservTariff.Text = station.Ports[selectedPortIndex].ReservationTariff?.Price == 0 ? LanreDex.Res.ChargingResource.Free : station.Ports[selectedPortIndex].ReservationTariff?.Price.ToString() + " " + valuta + "/" + ChargingResource.mm;
                     // A missing idle tariff and a zero idle price both show "0 currency/mm" rather
                     // than "free".
                     CellIdleTariff.Text = station.Ports[selectedPortIndex].IdleTariff?.Price == 0 ||
@@ -239,7 +239,7 @@ namespace LanreDex.Views
             });
             if (chargingSessions.Count == 1)
             {
-                var session = App.ChargingSessions.FirstOrDefault();
+                var session = App.ChargingSessions.FirstOrDefault(s => !(s.IdleTariffId != null && s.IdleStartDate == null && s.Status == ChargingSessionStatusEnum.SessionDone.ToString()));
                 Enum.TryParse(session?.Status, out ChargingSessionStatusEnum sessionStatus);
                 // A reservation in progress opens the reservation page. Every other status,
                 // including an unparsed one, opens the charging process view.
