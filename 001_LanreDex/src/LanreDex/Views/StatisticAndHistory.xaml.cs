@@ -248,7 +248,7 @@ namespace LanreDex.Views
             // open the sessions list in the main menu.
             if (cs.Count == 1)
             {
-				Norrivio.Chargers.BackendCommon.ChargingSessionData session = App.ChargingSessions.FirstOrDefault(s => true);
+				Norrivio.Chargers.BackendCommon.ChargingSessionData session = App.ChargingSessions.FirstOrDefault(s => s.Id == cs[0].Id);
 				// A null or unknown status leaves stat at the enum's zero value.
 				Enum.TryParse(session?.Status, out ChargingSessionStatusEnum stat);
 				switch (stat)
