@@ -195,9 +195,9 @@ namespace LanreDex.Views
             total.Add(chargingSessionSummary);
 
             DateTime defaultDate = chargingSessionSummary.ChargeStopDate.Value.Date.AddMonths(1);
-            // This compares month numbers only, so trailing months are added up to the current
-            // month number whatever the year.
-            for (DateTime endDate = DateTime.Now.Date; defaultDate.Month <= endDate.Month; defaultDate = defaultDate.AddMonths(1))
+            // This compares month numbers, so trailing months are added up to the current month
+            // number in any year up to the current one.
+            for (DateTime endDate = DateTime.Now.Date; defaultDate.Month <= endDate.Month && defaultDate.Year <= endDate.Year; defaultDate = defaultDate.AddMonths(1))
             {
                 ChargingSession referenceSession = JsonConvert.DeserializeObject<ChargingSession>(JsonConvert.SerializeObject(chargingSessionSummary));
                 referenceSession.Tariff.PaymentReqired = true;
