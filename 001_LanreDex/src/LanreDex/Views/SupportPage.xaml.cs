@@ -270,7 +270,7 @@ namespace LanreDex.Views
             // sessions list, which needs App.MasterCommonPage to be a MainMenuView.
             if (ses.Count == 1)
             {
-                var charging = App.ChargingSessions.FirstOrDefault();
+                var charging = ses.FirstOrDefault();
                 // On a null or unparsable status, session holds the enum's zero value and takes
                 // whichever case matches it.
                 Enum.TryParse(charging?.Status, out ChargingSessionStatusEnum session);
