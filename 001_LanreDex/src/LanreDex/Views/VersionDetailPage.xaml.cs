@@ -108,7 +108,7 @@ namespace LanreDex.Views
             // session list through the main menu.
             if (sess.Count == 1)
             {
-                ChargingSessionData sessionData = App.ChargingSessions.FirstOrDefault();
+                ChargingSessionData sessionData = sess.FirstOrDefault();
                 // If the status is null or does not parse, result keeps the enum's zero value and
                 // the switch still runs.
                 Enum.TryParse(sessionData?.Status, out ChargingSessionStatusEnum result);
