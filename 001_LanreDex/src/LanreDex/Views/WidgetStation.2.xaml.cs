@@ -622,22 +622,9 @@ namespace LanreDex.Views
 
                 if (!isFavorite)
                 {
-                    // Only the listed fields are carried into each copy, so any other StationsData
-                    // field is left at its default in the rebuilt list.
-                    var result = FavoriteStationsSingletone.Instance.FavoriteStations.StationsData.ConvertAll(i => new StationsData()
-                    {
-                        StationId = i.StationId,
-                        Name = i.Name,
-                        FullAddress = i.FullAddress,
-                        FullAddressShort = i.FullAddressShort,
-                        InvertColor = i.InvertColor,
-                        PointDescription = i.PointDescription,
-                        PointStatus = i.PointStatus,
-                        TypePlug = i.TypePlug,
-                        PointPrice = i.PointPrice,
-                        VisibilityIsNew = i.VisibilityIsNew,
-
-                    });
+                    // The stored entries are carried into the rebuilt list as they are, with all
+                    // of their fields.
+                    var result = new List<StationsData>(FavoriteStationsSingletone.Instance.FavoriteStations.StationsData);
                     result.Add(Data.SelectStationSingletone.Instance.stations);
                     var favorite = new Favorite()
                     {
@@ -647,21 +634,8 @@ namespace LanreDex.Views
                 }
                 else
                 {
-                    var result = FavoriteStationsSingletone.Instance.FavoriteStations.StationsData.ConvertAll(i => new StationsData()
-                    {
-                        StationId = i.StationId,
-                        Name = i.Name,
-                        FullAddress = i.FullAddress,
-                        FullAddressShort = i.FullAddressShort,
-                        InvertColor = i.InvertColor,
-                        PointDescription = i.PointDescription,
-                        PointStatus = i.PointStatus,
-                        TypePlug = i.TypePlug,
-                        PointPrice = i.PointPrice,
-                        VisibilityIsNew = i.VisibilityIsNew,
-
-                    });
-                    result.Remove(Data.SelectStationSingletone.Instance.stations);
+                    var result = new List<StationsData>(FavoriteStationsSingletone.Instance.FavoriteStations.StationsData);
+                    result.RemoveAll(s => s.StationId == Data.SelectStationSingletone.Instance.stations.StationId);
                     var favorite = new Favorite()
                     {
                         StationsData = result,
@@ -709,9 +683,11 @@ namespace LanreDex.Views
                         // continuation, so it happens after the fade-out task completes.
                         favoriteIcon.FadeTo(0, length: 80, easing: Easing.CubicInOut).ContinueWith(d =>
                         {
-
-                            favoriteIcon.Source = dictionary?.ContainsKey("StarFillIcon") == true ? (dictionary["StarFillIcon"].ToString()) : "resource://LanreDex.Assets.star-solid.svg";
-                            favoriteIcon.FadeTo(1, length: 80, easing: Easing.CubicInOut);
+                            Device.BeginInvokeOnMainThread(() =>
+                            {
+                                favoriteIcon.Source = dictionary?.ContainsKey("StarFillIcon") == true ? (dictionary["StarFillIcon"].ToString()) : "resource://LanreDex.Assets.star-solid.svg";
+                                favoriteIcon.FadeTo(1, length: 80, easing: Easing.CubicInOut);
+                            });
                         }); ;
                     }
                     else
@@ -728,8 +704,11 @@ namespace LanreDex.Views
                     {
                         favoriteIcon.FadeTo(0, length: 80, easing: Easing.CubicInOut).ContinueWith(d =>
                         {
-                            favoriteIcon.Source = dictionary?.ContainsKey("StarEmptyIcon") == true ? (dictionary["StarEmptyIcon"].ToString()) : "resource://LanreDex.Assets.star-regular.svg";
-                            favoriteIcon.FadeTo(1, length: 80, easing: Easing.CubicInOut);
+                            Device.BeginInvokeOnMainThread(() =>
+                            {
+                                favoriteIcon.Source = dictionary?.ContainsKey("StarEmptyIcon") == true ? (dictionary["StarEmptyIcon"].ToString()) : "resource://LanreDex.Assets.star-regular.svg";
+                                favoriteIcon.FadeTo(1, length: 80, easing: Easing.CubicInOut);
+                            });
                         });
                     }
                     else
