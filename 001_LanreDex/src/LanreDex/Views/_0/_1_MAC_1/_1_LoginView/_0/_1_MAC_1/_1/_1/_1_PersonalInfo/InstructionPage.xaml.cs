@@ -147,7 +147,9 @@ namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalI
 
             if (paidSessions.Count == 1)
             {
-                var session = App.ChargingSessions.FirstOrDefault();
+                var session = App.ChargingSessions.FirstOrDefault(s => !(s.IdleTariffId != null
+                                      && s.IdleStartDate == null
+                                      && s.Status == ChargingSessionStatusEnum.SessionDone.ToString()));
                 // If Status is null or doesn't parse, status keeps the enum's zero value and the
                 // switch routes on that.
                 Enum.TryParse(session?.Status, out ChargingSessionStatusEnum status);
