@@ -115,6 +115,14 @@ namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalI
                             Toast.ToastLong(Navigation, Res.MenuResource.Saved);
                             await App.PopToPage(typeof(RfidsCardPage));
                         }
+                        else
+                        {
+                            // The restore did not succeed, so the deleted card is created again.
+                            await App.RunTaskWithDelay(App.DataManager.CreateRFID(editRfid));
+                            var restoredCustomerData = await App.RunTaskWithDelay(App.DataManager.GetCustomerData(), Navigation);
+                            App.CustomerData = restoredCustomerData;
+                            App.RFIDs = restoredCustomerData.RFIDs;
+                        }
                     }
                 }
                 else
@@ -136,12 +144,22 @@ namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalI
                     {
                         // Customer data is reloaded after the delete and again after the create.
                         App.CustomerData = await App.RunTaskWithDelay(App.DataManager.GetCustomerData(), Navigation);
-                        await App.RunTaskWithDelay(App.DataManager.CreateRFID(rfid));
-                        var updCustomerData = await App.RunTaskWithDelay(App.DataManager.GetCustomerData(), Navigation);
-                        App.CustomerData = updCustomerData;
-                        App.RFIDs = updCustomerData.RFIDs;
-                        Toast.ToastShort(Navigation, Res.MenuResource.Saved);
-                        await App.PopToPage(typeof(RfidsCardPage));
+                        if (await App.RunTaskWithDelay(App.DataManager.CreateRFID(rfid)))
+                        {
+                            var updCustomerData = await App.RunTaskWithDelay(App.DataManager.GetCustomerData(), Navigation);
+                            App.CustomerData = updCustomerData;
+                            App.RFIDs = updCustomerData.RFIDs;
+                            Toast.ToastShort(Navigation, Res.MenuResource.Saved);
+                            await App.PopToPage(typeof(RfidsCardPage));
+                        }
+                        else
+                        {
+                            // The create did not succeed, so the deleted card is created again.
+                            await App.RunTaskWithDelay(App.DataManager.CreateRFID(editRfid));
+                            var restoredCustomerData = await App.RunTaskWithDelay(App.DataManager.GetCustomerData(), Navigation);
+                            App.CustomerData = restoredCustomerData;
+                            App.RFIDs = restoredCustomerData.RFIDs;
+                        }
                     }
                 }
             }
@@ -194,7 +212,7 @@ namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalI
             if (isPlugnCharge)
             {
 
-                if (EntryValue.Text != null && EntryComment.Text != null || EntryComment.Text != string.Empty && EntryValue.Text != string.Empty)
+                if (EntryValue.Text != null && EntryValue.Text != string.Empty)
                 {
                     ButtonNext.IsEnabled = true;
                     ButtonNext.Opacity = 1;
@@ -278,7 +296,7 @@ namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalI
             // list.
             if (chargingSessionsClone.Count == 1)
             {
-                var chargingSessionData = App.ChargingSessions.FirstOrDefault();
+                var chargingSessionData = chargingSessionsClone.FirstOrDefault();
                 ChargingSessionStatusEnum status;
                 // If parsing fails, status keeps the enum's default value.
                 Enum.TryParse(chargingSessionData?.Status, out status);
