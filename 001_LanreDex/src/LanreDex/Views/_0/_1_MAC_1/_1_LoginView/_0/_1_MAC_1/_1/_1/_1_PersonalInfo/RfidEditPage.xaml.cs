@@ -340,11 +340,8 @@ namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalI
 
                 if (remainingSeconds <= 0 && timer != null)
                 {
+                    StopTimer();
                     TimeCharg.Text = "Time out";
-                    if (timer != null)
-                    {
-                        StopTimer();
-                    }
                 }
             });
         }

@@ -111,6 +111,7 @@ namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalI
                 if (remainingSeconds <= 0 && timer != null)
                 {
                     // Stop the timer
+                    StopTimer();
                     TimeCharg.Text = "Time out";
 
                     
@@ -239,15 +240,18 @@ namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalI
             }
             catch (Exception err)
             {
-                LoaderStack.IsVisible = false;
-                if (timer != null)
+                Device.BeginInvokeOnMainThread(async () =>
                 {
-                    StopTimer();
-                }
-                MainGrid.IsVisible = true;
-                await App.PopToPage(typeof(RfidsCardPage));
-                await DisplayAlert(err.Message, null, Res.ChargingResource.ok.ToUpper());
-                ScanError(result.Text);
+                    LoaderStack.IsVisible = false;
+                    if (timer != null)
+                    {
+                        StopTimer();
+                    }
+                    MainGrid.IsVisible = true;
+                    await App.PopToPage(typeof(RfidsCardPage));
+                    await DisplayAlert(err.Message, null, Res.ChargingResource.ok.ToUpper());
+                    ScanError(result.Text);
+                });
                 Crashes.TrackError(err);
             }
         }
