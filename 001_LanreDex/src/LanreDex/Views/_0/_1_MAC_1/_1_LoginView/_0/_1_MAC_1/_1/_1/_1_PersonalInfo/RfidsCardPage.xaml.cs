@@ -304,7 +304,7 @@ namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalI
             {
                 // This branch runs only when exactly one session is left after the filter. Zero or
                 // several sessions open the session list from the main menu.
-                var session = App.ChargingSessions.FirstOrDefault();
+                var session = list.FirstOrDefault();
                 // When Status is null or not an enum name, TryParse leaves status at the enum's
                 // zero value.
                 Enum.TryParse(session?.Status, out ChargingSessionStatusEnum status);
