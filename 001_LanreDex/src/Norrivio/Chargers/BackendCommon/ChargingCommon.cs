@@ -381,7 +381,7 @@ namespace Norrivio.Chargers.BackendCommon
                                 chargingSession.MaxEnergyConsumed = 0;
                                 return false;
                             }
-                            if (chargingSession.MaxChargeTime > maxChargeTime)
+                            if (chargingSession.MaxChargeTime > maxChargeTime || chargingSession.MaxChargeTime <= 0)
                             {
                                 chargingSession.MaxChargeTime = maxChargeTime;
                             }
@@ -422,7 +422,7 @@ namespace Norrivio.Chargers.BackendCommon
                                 chargingSession.MaxEnergyConsumed = 0;
                                 return false;
                             }
-                            if (chargingSession.MaxEnergyConsumed > maxEnergyConsumedFromPayment)
+                            if (chargingSession.MaxEnergyConsumed > maxEnergyConsumedFromPayment || chargingSession.MaxEnergyConsumed < 0.00001)
                             {
                                 chargingSession.MaxEnergyConsumed = maxEnergyConsumedFromPayment;
                             }
