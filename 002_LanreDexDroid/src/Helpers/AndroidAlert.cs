@@ -37,6 +37,10 @@ namespace LanreDex.Droid.Helpers
             });
 
             Dialog dialog = alert.Create();
+            dialog.CancelEvent += (senderDialog, args) =>
+            {
+                taskCompletionSource.TrySetResult(cancel);
+            };
             dialog.Show();
 
             return taskCompletionSource.Task;

@@ -73,6 +73,14 @@ namespace Android.App
     {
         internal DeviceDialog Shown;
 
+        /// <summary>Raised when the back key closes the dialog without a button.</summary>
+        public event EventHandler CancelEvent;
+
+        internal void Cancel()
+        {
+            CancelEvent?.Invoke(this, EventArgs.Empty);
+        }
+
         public virtual void Show()
         {
         }
@@ -97,7 +105,7 @@ namespace Android.App
             {
                 var button = buttons.First(b => b.Item1 == label);
                 button.Item3?.Invoke(this, new DialogClickEventArgs(button.Item2));
-            });
+            }, Cancel);
         }
 
         public class Builder
