@@ -46,6 +46,10 @@ namespace LanreDex.Tests
                 "type EntryLastName Koval", "pick PickerCountry Ukraine", "type EntryPhone 671112233", "pick checkLegal on");
             Assert.Contains("Button#ButtonContinue \"SIGN UP\" (disabled)", form);
             Assert.Contains("Button#ButtonContinue \"SIGN UP\"\n", app.Do("type EntryFirstName Ivan"));
+            // The password fields are needed too, also when they were never touched.
+            var noPassword = app.Do("back", "wait 1.1", "tap LabelCheckIn", "type EntryEmail ivan@example.com", "type EntryFirstName Ivan",
+                "type EntryLastName Koval", "pick PickerCountry Ukraine", "type EntryPhone 671112233", "pick checkLegal on");
+            Assert.Contains("Button#ButtonContinue \"SIGN UP\" (disabled)", noPassword);
 
             app.Do("back", "wait 1.1", "tap LabelRestorePass", "type EmailEntry olena@example.com");
             Assert.Contains("Email sent", app.Do("tap ButtonReset"));

@@ -62,6 +62,14 @@ namespace LanreDex.Tests
             var mode = app.Do("tap buttonStartCharge", "tap TimeChargers");
             Assert.Contains("Label#LabelPrice \"Free\"", mode);
             Assert.Contains("[toast] Minutes not specified", app.Do("wait 1.6", "tap ButtonNextGuest"));
+            // Over ten hours is refused whichever field is typed last, and neither field's old value is left to start.
+            foreach (var order in new[] { new[] { "type EntryMinutes 30", "type EntryHours 10" }, new[] { "type EntryHours 10", "type EntryMinutes 30" } })
+            {
+                Assert.Contains("[toast] Charging time cannot exceed 10 hours", app.Do(order));
+                var refused = app.Do("wait 2.1", "tap ButtonNextGuest");
+                Assert.Contains("[toast] Minutes not specified", refused);
+                Assert.DoesNotContain("== ChargingProcessView", refused);
+            }
 
             var running = app.Do("type EntryMinutes 30", "wait 1.6", "tap ButtonNextGuest", "wait 1");
             Assert.Contains("== ChargingProcessView", running);
@@ -73,7 +81,9 @@ namespace LanreDex.Tests
         {
             await using var app = await SignedInAsync();
             OpenStation(app, 1);
-            var zero = app.Do("tap buttonStartCharge", "tap KWChargers", "type EntryKW 0", "wait 1.6", "tap ButtonNext");
+            // A lone sign is no amount either.
+            Assert.Contains("[toast] Amount of kWh not specified", app.Do("tap buttonStartCharge", "tap KWChargers", "type EntryKW -", "wait 1.6", "tap ButtonNext"));
+            var zero = app.Do("wait 2.1", "type EntryKW 0", "wait 1.6", "tap ButtonNext");
             Assert.Contains("[toast] Amount of kWh not specified", zero);
             Assert.Contains("== ChargingModeView", zero);
 

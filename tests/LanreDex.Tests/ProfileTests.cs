@@ -118,6 +118,11 @@ namespace LanreDex.Tests
             var cards = app.Do("tap ButtonAddManually", "type EntryValue 0A0B0C0D0E", "type EntryComment Garage", "tap ButtonNext");
             Assert.Contains("Card added", cards);
             Assert.Contains("\"0A0B0C0D0E\"", cards);
+            // An id already registered is refused, and the card being edited is kept.
+            Assert.DoesNotContain("Saved", app.Do("tap EditRfids_Tapped", "type EntryValue 04A1B2C3D4", "tap ButtonNext", "wait 1"));
+            cards = app.Do("back", "wait 1");
+            Assert.Contains("\"0A0B0C0D0E\"", cards);
+            Assert.Contains("\"Garage\"", cards);
 
             // The newest card comes first.
             Assert.Contains("RFID card disabled", app.Do("tap on"));

@@ -65,6 +65,12 @@ namespace LanreDex.Tests
             var list = app.DoUntil("Label \"River Park\"", "tap List_Clicked", "type SearchFuel river");
             Assert.Contains("Label \"River Park\"", list);
             Assert.DoesNotContain("Label \"Vinnytsia Centre\"", list);
+
+            // Back from a found station, the list shows each match once, with its card.
+            app.DoUntil("Label \"Vinnytsia Centre\"", "type SearchFuel vinn");
+            var back = app.Do("tap Vinnytsia Mall", "wait 1", "back", "wait 1.5");
+            Assert.Single(Regex.Matches(back, "Label \"Vinnytsia Mall\""));
+            Assert.Single(Regex.Matches(back, "Label \"Vinnytsia Centre\""));
         }
 
         [Fact]
