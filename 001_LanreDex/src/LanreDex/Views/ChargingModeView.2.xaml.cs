@@ -23,7 +23,6 @@ using Xamarin.Forms.Xaml;
 using Application = Xamarin.Forms.Application;
 using CheckBox = Xamarin.Forms.CheckBox;
 using ListView = Xamarin.Forms.ListView;
-using Shrek = LanreDex.Helpers.Toast;
 
 namespace LanreDex.Views
 {
@@ -271,7 +270,7 @@ namespace LanreDex.Views
                 if (curH > 10 || curH < 0)
                 {
                     EntryHours.Text = string.Empty;
-                    Shrek.ToastShort(Navigation, Res.ChargingResource.IncorrectTime);
+                    Toast.ToastShort(Navigation, Res.ChargingResource.IncorrectTime);
                     EntryHours.Placeholder = "00";
                     curH = 0;
                 }
@@ -280,7 +279,7 @@ namespace LanreDex.Views
                 {
                     EntryMinutes.Text = string.Empty;
                     EntryHours.Text = string.Empty;
-                    Shrek.ToastShort(Navigation, Res.ChargingResource.CannotReservePort);
+                    Toast.ToastShort(Navigation, Res.ChargingResource.CannotReservePort);
                     EntryMinutes.Placeholder = "00";
                     curM = 0;
                     curH = 0;
@@ -288,7 +287,7 @@ namespace LanreDex.Views
                 else
                 if ((curM + curH * 60) > 600)
                 {
-                    Shrek.ToastShort(Navigation, Res.ChargingResource.Charge10Hours);
+                    Toast.ToastShort(Navigation, Res.ChargingResource.Charge10Hours);
                     curM = 0;
                     EntryHours.Placeholder = "00";
                     curH = 0;
