@@ -28,8 +28,8 @@ namespace LanreDex.Models
         private static MemoryStream busySelectedMarker;
         private static MemoryStream noneMarker;
         private static MemoryStream noneSelectedMarker;
-        private static MemoryStream сonstructionMarker;
-        private static MemoryStream сonstructionSelectedMarker;
+        private static MemoryStream constructionMarker;
+        private static MemoryStream constructionSelectedMarker;
         private static MemoryStream otherMarker;
         private static MemoryStream otherSelectedMarker;
         private static MemoryStream activeDC;
@@ -687,8 +687,8 @@ namespace LanreDex.Models
             noneSelectedMarker = await GetMarkerStream("LanreDex.Images.none_selected.png");
             // The names here use the same characters as the embedded file names; changing any
             // letter breaks the resource lookup.
-            сonstructionMarker = await GetMarkerStream("LanreDex.Images.сonstruction.png");
-            сonstructionSelectedMarker = await GetMarkerStream("LanreDex.Images.сonstruction_selected.png");
+            constructionMarker = await GetMarkerStream("LanreDex.Images.сonstruction.png");
+            constructionSelectedMarker = await GetMarkerStream("LanreDex.Images.сonstruction_selected.png");
             otherMarker = await GetMarkerStream("LanreDex.Images.other.png");
             otherSelectedMarker = await GetMarkerStream("LanreDex.Images.other_selected.png");
 
@@ -811,7 +811,7 @@ namespace LanreDex.Models
             // Construction overrides every other choice, including the limited markers.
             if (Status == StationStatusEnum.Construction.ToString())
             {
-                temp = Station.сonstructionMarker;
+                temp = Station.constructionMarker;
             }
 
             // MapManager.GetPinImage combines the station with the chosen base image into the
@@ -868,7 +868,7 @@ namespace LanreDex.Models
 
             if (Status == StationStatusEnum.Construction.ToString())
             {
-                temp = Station.сonstructionMarker;
+                temp = Station.constructionMarker;
             }
 
             var image = MapManager.GetPinImage(this, temp);
@@ -923,7 +923,7 @@ namespace LanreDex.Models
 
             if (Status == StationStatusEnum.Construction.ToString())
             {
-                temp = Station.сonstructionSelectedMarker;
+                temp = Station.constructionSelectedMarker;
             }
 
             var image = MapManager.GetPinImage(this, temp);

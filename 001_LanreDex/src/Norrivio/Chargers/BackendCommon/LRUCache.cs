@@ -12,11 +12,11 @@ namespace Norrivio.Chargers.BackendCommon
 	{
 		private readonly LinkedList<Tuple<TKey, TValue>> lru = new LinkedList<Tuple<TKey, TValue>>();
 		private readonly Dictionary<TKey, LinkedListNode<Tuple<TKey, TValue>>> cache = new Dictionary<TKey, LinkedListNode<Tuple<TKey, TValue>>>();
-		private int сapacity;
+		private int capacity;
 
 		public LRUCache(int capacity)
 		{
-			сapacity = capacity;
+			this.capacity = capacity;
 		}
 
 		public int Count => cache.Count;
@@ -43,7 +43,7 @@ namespace Norrivio.Chargers.BackendCommon
 					// throws, the cache stays unchanged.
 					TValue valueItem = valueGenerator();
 
-					if (cache.Count < сapacity)
+					if (cache.Count < capacity)
 					{
 						node = new LinkedListNode<Tuple<TKey, TValue>>(new Tuple<TKey, TValue>(key, valueItem));
 					}
