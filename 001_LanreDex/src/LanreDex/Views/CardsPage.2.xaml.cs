@@ -64,7 +64,7 @@ namespace LanreDex.Views
 			Handle_Tapped(sender, e);
 		}
 
-		private sealed partial class lu
+		private sealed partial class CardRowTemplate
 		{
 			internal CardsPage root;
 		}

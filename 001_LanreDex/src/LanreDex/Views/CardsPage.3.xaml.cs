@@ -5,7 +5,7 @@ using Xamarin.Forms;
 namespace LanreDex.Views {
     public partial class CardsPage : global::Xamarin.Forms.ContentPage {
         
-        private sealed partial class lu {
+        private sealed partial class CardRowTemplate {
             
             /// <summary>
             /// Builds one card row as a ViewCell. Each call creates fresh controls and a fresh name

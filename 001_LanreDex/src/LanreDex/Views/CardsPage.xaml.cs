@@ -28,7 +28,7 @@ namespace LanreDex.Views
         public CardsPage()
         {
             InitializeComponent();
-            ListViewCards.ItemTemplate = new DataTemplate(new lu { root = this }.LoadDataTemplate);
+            ListViewCards.ItemTemplate = new DataTemplate(new CardRowTemplate { root = this }.LoadDataTemplate);
 
             // Clearing the selection lets the same row be tapped again. It re-raises ItemSelected
             // with a null item, which ListViewCards_ItemSelected ignores.

@@ -480,11 +480,11 @@ namespace LanreDex.Views
 
                 // ShowOldValue takes the fresh value and the cached one from portInfo as its two
                 // arguments.
-                var maxEnergy = (long) app.ShowOldValue(updatePort.MaxAvailableEnergy, portInfo.Port.MaxOutputPower);
-                var kWh = Math.Round(app.ShowOldValue(updatePort.MaxKwhSessionLimit, portInfo.Port.MaxKwhSessionLimit), 1);
+                var maxEnergy = (long) ShowOldValue(updatePort.MaxAvailableEnergy, portInfo.Port.MaxOutputPower);
+                var kWh = Math.Round(ShowOldValue(updatePort.MaxKwhSessionLimit, portInfo.Port.MaxKwhSessionLimit), 1);
 
                 // Times are in seconds; dividing by 3600 gives hours.
-                var maxPortTime = (double) app.ShowOldValue((updatePort.MaxAvailableTime/3600),
+                var maxPortTime = (double) ShowOldValue((updatePort.MaxAvailableTime/3600),
                     (portInfo.Port.MaxAvailableTime/3600));
 
                 // Power arrives in watts and is shown in kW to one decimal place, so 22000 becomes

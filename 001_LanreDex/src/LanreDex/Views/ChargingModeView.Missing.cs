@@ -21,8 +21,6 @@ namespace LanreDex.Views
         /// </summary>
         class PortLimits : PortLimitsData { public double? MaxOutputPower => MaxPower * 1000; }
 
-        ChargingModeView app => this;
-
         /// <summary>
         /// The fresh value, or the old one when the backend sent none.
         /// </summary>

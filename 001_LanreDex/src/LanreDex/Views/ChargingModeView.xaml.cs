@@ -384,8 +384,8 @@ namespace LanreDex.Views
 
         private void CreatePayCard(PayOption payItem)
         {
-            char myADollarChar = '€';
-            char myADollarChar2 = '₴';
+            char euro = '€';
+            char grivna = '₴';
 
             try
             {
@@ -417,8 +417,8 @@ namespace LanreDex.Views
                     {
                         AboutCard = payItem.OptionName,
                         SecureCardNumber = App.CustomerData.Country == CountryEnum.SK.ToString()
-                            ? myADollarChar + " " + payItem.OptionDescription
-                            : myADollarChar2 + " " + payItem.OptionDescription,
+                            ? euro + " " + payItem.OptionDescription
+                            : grivna + " " + payItem.OptionDescription,
                         SvgSourceImage = string.Empty,
                         IsVisibleDescription = true,
                         IsVisibleSvg = false
