@@ -14,11 +14,11 @@ namespace LanreDex.Droid.Helpers
         {
             try
             {
-                var image = new BitmapFactory.Options()
+                var options = new BitmapFactory.Options()
                 {
                     InPurgeable = true,
                 };
-                var originalImage = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length, image);
+                var originalImage = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length, options);
 
                 return CreateImage(originalImage, width, height);
             }
@@ -35,11 +35,11 @@ namespace LanreDex.Droid.Helpers
         {
             try
             {
-                var image = new BitmapFactory.Options()
+                var options = new BitmapFactory.Options()
                 {
                     InPurgeable = true,
                 };
-                var originalImage = BitmapFactory.DecodeFile(imagePath, image);
+                var originalImage = BitmapFactory.DecodeFile(imagePath, options);
 
                 return CreateImage(originalImage, width, height);
             }
@@ -53,21 +53,21 @@ namespace LanreDex.Droid.Helpers
         {
             float newWidth = 0;
             float newHeight = 0;
-            var origWidth = bitmap.Height;
-            var origHeight = bitmap.Width;
+            var origWidth = bitmap.Width;
+            var origHeight = bitmap.Height;
             // The longer side takes its bound and the other keeps the aspect ratio. A 1000-wide,
             // 2000-high bitmap with both bounds 500 gives 250x500.
-            if (origWidth > origHeight)
+            if (origHeight > origWidth)
             {
                 newHeight = height;
-                var ratio = origWidth / height;
-                newWidth = origHeight / ratio;
+                var ratio = origHeight / height;
+                newWidth = origWidth / ratio;
             }
             else
             {
                 newWidth = width;
-                var ratio = origHeight / width;
-                newHeight = origWidth / ratio;
+                var ratio = origWidth / width;
+                newHeight = origHeight / ratio;
             }
 
             // The int cast truncates fractional sizes.

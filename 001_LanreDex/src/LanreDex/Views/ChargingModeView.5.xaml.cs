@@ -297,13 +297,13 @@ namespace LanreDex.Views
                             }
                             else if (App.CustomerData.DefaultCurrency != currentTariff.Currency)
                             {
-                                var tempar = await App.RunTaskWithDelay(
+                                var balanceInTariffCurrency = await App.RunTaskWithDelay(
                                         App.DataManager.ConvertCurrency(App.CustomerData.DefaultCurrency, currentTariff.Currency, (double)App.MainAcc?.AvailableAmount, false),
                                         Navigation,
                                         15000,
                                         "",
                                         new System.Threading.CancellationToken());
-                                if (tempar < cost)
+                                if (balanceInTariffCurrency < cost)
                                 {
                                     if (isReserv)
                                     {
@@ -419,13 +419,13 @@ namespace LanreDex.Views
                             }
                             else if (App.CustomerData.DefaultCurrency != currentTariff.Currency)
                             {
-                                var tempar = await App.RunTaskWithDelay(
+                                var balanceInTariffCurrency = await App.RunTaskWithDelay(
                                         App.DataManager.ConvertCurrency(App.CustomerData.DefaultCurrency, currentTariff.Currency, (double)App.BonusAcc?.AvailableAmount, false),
                                         Navigation,
                                         15000,
                                         "",
                                         new System.Threading.CancellationToken());
-                                if (tempar < cost)
+                                if (balanceInTariffCurrency < cost)
                                 {
                                     if (isReserv)
                                     {

@@ -288,26 +288,26 @@ namespace LanreDex.Views
                     // hidden and the keyboard is dismissed.
                     if (count == 0)
                     {
-                        Label labele1 = new Label();
-                        labele1.BindingContext = null;
-                        labele1.TextColor = Color.FromHex("424242");
-                        labele1.FontSize = Device.RuntimePlatform == Device.iOS ? 17 : 17;
-                        labele1.Margin = 5;
-                        labele1.Text = MapResource.StationNotFound;
+                        Label notFoundLabel = new Label();
+                        notFoundLabel.BindingContext = null;
+                        notFoundLabel.TextColor = Color.FromHex("424242");
+                        notFoundLabel.FontSize = Device.RuntimePlatform == Device.iOS ? 17 : 17;
+                        notFoundLabel.Margin = 5;
+                        notFoundLabel.Text = MapResource.StationNotFound;
 
-                        Frame framee1 = new Frame
+                        Frame notFoundFrame = new Frame
                         {
                             BackgroundColor = Color.White,
                             BorderColor = Color.FromHex("#E4E4E4"),
                             CornerRadius = 10,
                             HasShadow = false,
                             Padding = 8,
-                            Content = labele1
+                            Content = notFoundLabel
                         };
 
 
 
-                        ListViewActiveSessions.Children.Add(framee1);
+                        ListViewActiveSessions.Children.Add(notFoundFrame);
                         ChangeStationInfoViewVisibility(false);
                         SearchFuel.Unfocus();
                         MapStations.Focus();

@@ -793,8 +793,8 @@ namespace LanreDex.Views
                 stations.Add(_station);
             }
             var keyword = SearchFuel.Text.Trim().ToLower();
-            var stations_1 = await App.GetAllStations();
-            this.stations = new List<Models.Station>(stations_1);
+            var allStations = await App.GetAllStations();
+            this.stations = new List<Models.Station>(allStations);
             var evFuel = stations.Where(i => i.Name.Trim().ToLower().Contains(keyword) ||
                                              i.Address.Trim().ToLower().Contains(keyword) ||
                                              i.NetworkName.Trim().ToLower().Contains(keyword));

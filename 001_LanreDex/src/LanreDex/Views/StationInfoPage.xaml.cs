@@ -38,14 +38,14 @@ namespace LanreDex.Views
             // Returns -1 when no port has the tapped Id. The connector block checks for that, but
             // the idle tariff block indexes with it directly.
             selectedPortIndex = station.Ports.FindIndex(p => p.Id == port.Id);
-            string MainPageEnum = port.Status;
+            string portStatus = port.Status;
             double TopHeight;
             string PortStateText;
             CurrencyEnum CurrencyType;
             string CurrencyText;
             // Only Available and CablePlugged leave charging enabled. Every other status,
             // including unknown strings, falls to the dimmed branch.
-            if (MainPageEnum == PortStatusEnum.Available.ToString())
+            if (portStatus == PortStatusEnum.Available.ToString())
             {
                 buttonStartCharge.Opacity = 1;
                 // Each button has two shadow layers. They are at 0.5 when the button is active and
@@ -78,7 +78,7 @@ namespace LanreDex.Views
                 LabelStartGuestCharge.Opacity = 1;
                 LabelStartGuestCharge.IsEnabled = true;
             }
-            else if (MainPageEnum == PortStatusEnum.CablePlugged.ToString())
+            else if (portStatus == PortStatusEnum.CablePlugged.ToString())
             {
                 buttonStartCharge.Opacity = 1;
                 this.buttonStartChargeSh1.Opacity = 0.5;

@@ -180,8 +180,7 @@ namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalI
                     {
                         try
                         {
-                            StationData test = await App.RunTaskWithDelay<StationData>(App.DataManager.GetStation(stationId), this.Navigation);
-                            stationData = test;
+                            stationData = await App.RunTaskWithDelay<StationData>(App.DataManager.GetStation(stationId), this.Navigation);
                             if (stationData != null)
                             {
                                 // The countdown starts only once a station is found. It ticks
