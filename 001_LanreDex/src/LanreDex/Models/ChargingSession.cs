@@ -388,7 +388,7 @@ namespace LanreDex.Models
                 {
                     DateTime? StartDt = (ReservationStartDate + TimeSpan.FromSeconds((double)(MaxReservationTime))) ?? null;
                     var CurDate = DateTime.Now;
-                    var dt = (TimeSpan?)(StartDt - CurDate);
+                    var dt = StartDt - CurDate;
                     if (dt?.Minutes >= 0 && dt?.Seconds >= 0)
                         return string.Format("{0:mm\\:ss}", dt);
                     else
@@ -400,7 +400,7 @@ namespace LanreDex.Models
                 if (Status == ChargingSessionStatusEnum.SessionIdle.ToString())
                 {
                     DateTime? CurDate = DateTime.Now;
-                    var dt = (TimeSpan?)(CurDate - IdleStartDate);
+                    var dt = CurDate - IdleStartDate;
                     if (dt?.Minutes >= 0 && dt?.Seconds >= 0)
                         return dt?.ToString(@"hh\:mm\:ss");
                     else
@@ -598,7 +598,7 @@ namespace LanreDex.Models
 
                 // The remaining time is the limit minus the elapsed time and is clamped to zero
                 // once the limit is exceeded, for example 3600 - 4000 shows 00:00:00.
-                var seconds = (long)(MaxChargeTime.Value - ChargeTime.Value);
+                var seconds = MaxChargeTime.Value - ChargeTime.Value;
                 TimeSpan timeSpan = seconds < 0 ? TimeSpan.FromSeconds(0) : TimeSpan.FromSeconds((double)seconds);
                 return ((int)timeSpan.TotalHours).ToString("D2") + timeSpan.ToString(@"\:mm\:ss");
             }

@@ -333,7 +333,7 @@ namespace LanreDex.Views
                     // The list and header are redrawn only on success.
                     var oldId = App.CustomerData.DefaultCarId;
 
-                    App.CustomerData.DefaultCarId = (long)car.Id;
+                    App.CustomerData.DefaultCarId = car.Id;
 
                     if (await ChangeCustomerData())
                     {
@@ -500,7 +500,7 @@ namespace LanreDex.Views
                 {
                     var oldId = App.CustomerData.DefaultCarId;
 
-                    App.CustomerData.DefaultCarId = (long)car.Id;
+                    App.CustomerData.DefaultCarId = car.Id;
 
                     if (await ChangeCustomerData())
                     {

@@ -126,8 +126,7 @@ namespace LanreDex.Views
                     {
                         var dateA = (DateTime) a.ChargeStopDate;
                         var dateB = (DateTime) b.ChargeStopDate;
-                        var result = DateTime.Compare(dateA, dateB);
-                        return result;
+                        return DateTime.Compare(dateA, dateB);
                     });
                     
                     lastSession = portSessions.Last();

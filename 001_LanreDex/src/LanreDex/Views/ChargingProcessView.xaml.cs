@@ -307,8 +307,7 @@ namespace LanreDex.Views
             // through unchanged.
             if (isThreePhaseCharging)
             {
-                var temp = ChargingDatas;
-                temp[0] = new CarouselDataModel
+                ChargingDatas[0] = new CarouselDataModel
                 {
                     CurrAmpereStr = ChargingSession.CurrAvgAmpereStr == string.Empty ? "--" : ChargingSession.CurrAvgAmpereStr,
                     CurrPowerStr = ChargingSession.CurrPowerStr == string.Empty ? "--" : ChargingSession.CurrPowerStr,
@@ -320,8 +319,7 @@ namespace LanreDex.Views
             }
             else
             {
-                var temp = ChargingDatas;
-                temp[0] = new CarouselDataModel
+                ChargingDatas[0] = new CarouselDataModel
                 {
                     CurrAmpereStr = ChargingSession?.CurrAmpereStr == string.Empty ? "--" : ChargingSession.CurrAmpereStr,
                     CurrPowerStr = ChargingSession.CurrPowerStr == string.Empty ? "--" : ChargingSession.CurrPowerStr,

@@ -63,7 +63,7 @@ namespace LanreDex.Views
                             FrontEndEnum.MobileApp,
                             Xamarin.Essentials.DeviceInfo.Platform + " " + Xamarin.Essentials.DeviceInfo.VersionString,
                             "https://chargers.example/web/LiqPayMobileRedir",
-                            App.CustomerData.Id, App.CustomerData.DefaultCarId, null, null, Convert.ToInt32(100), PaymentServiceEnum.Account, App.DeviceToken));
+                            App.CustomerData.Id, App.CustomerData.DefaultCarId, null, null, 100, PaymentServiceEnum.Account, App.DeviceToken));
                         // Both values unset means the start request produced nothing usable, so
                         // popups are closed and no session is tracked.
                         if (startChargingSessionData.ChargingSessionId == default && startChargingSessionData.PaymentString == default)

@@ -387,10 +387,10 @@ namespace LanreDex.Views
                                             BackgroundColor = Color.Transparent
                                         };
 
-                                        ((Models.Station)item).Distance =
+                                        item.Distance =
                                                DistanceMap.GetDistance(App.CurrentPosition.Value.Latitude, App.CurrentPosition.Value.Longitude,
                                                (double)item.Latitude, (double)item.Longitude).ToString();
-                                        ((Models.Station)item).DistanceStr = DistanceMap.GetKilometers(((Models.Station)item).Distance);
+                                        item.DistanceStr = DistanceMap.GetKilometers(item.Distance);
                                         grid.Children.Add(CreateStationWidget(item));
                                         StackViewFuel.Children.Add(grid);
                                     }

@@ -82,10 +82,9 @@ namespace LanreDex.Views
                 FramePayment.IsSwipeEnabled = false;
             }
 
-            var value = ((double)1.1);
             // Invariant culture always formats 1.1 as "1.1", so the separator is always '.',
             // matching the invariant parse in ButtonNext_Clicked; the placeholder reads "0000.00".
-            separatorDouble = value.ToString(CultureInfo.InvariantCulture)[1];
+            separatorDouble = 1.1.ToString(CultureInfo.InvariantCulture)[1];
             EntryMoney.Placeholder = $"0000{separatorDouble}00";
             symbolApple = '\uF8FF';
             applePayAuthorizer = DependencyService.Get<IApplePayAuthorizer>();

@@ -435,9 +435,9 @@ namespace LanreDex.Views
                 AnimationTariff.IsVisible = true;
                 // The popup opens only when the ruleset for this tariff id has at least one price
                 // item.
-                if (data[(long)station.Ports[selectedPortIndex].Tariff.Id].PriceItems.Count != 0)
+                if (data[station.Ports[selectedPortIndex].Tariff.Id].PriceItems.Count != 0)
                 {
-                    foreach (PriceItem item in data[(long)station.Ports[selectedPortIndex].Tariff.Id].PriceItems)
+                    foreach (PriceItem item in data[station.Ports[selectedPortIndex].Tariff.Id].PriceItems)
                     {
                         // A colon is appended to each day label so it reads as a heading before
                         // its price.
@@ -446,7 +446,7 @@ namespace LanreDex.Views
                     }
                     var rulesPopUp = new RulesPopUp(ChargingResource.Tariff + "\n\n" 
                         + station.Ports[selectedPortIndex].Name + " - " 
-                        + ReplaceConverter.GetTranslationPortType(App.ParseEnum<PortTypeEnum>(station.Ports[selectedPortIndex].PortType, null).ToString()), data[(long)station.Ports[selectedPortIndex].Tariff.Id].PriceItems);
+                        + ReplaceConverter.GetTranslationPortType(App.ParseEnum<PortTypeEnum>(station.Ports[selectedPortIndex].PortType, null).ToString()), data[station.Ports[selectedPortIndex].Tariff.Id].PriceItems);
                     rulesPopUp.PortId = (int)station.Ports[selectedPortIndex].Id;
                     // The idle description is passed only when the port has an idle tariff id.
                     if(station.Ports[selectedPortIndex].IdleTariffId != null)

@@ -507,11 +507,11 @@ namespace LanreDex.Views
                                     if (weekDictionary.ContainsKey(dayName))
                                     {
                                         weekDictionary[dayName] = 
-                                            weekDictionary[dayName] + (value == null ? null : (double?)value);
+                                            weekDictionary[dayName] + value;
                                     }
                                     else
                                     {
-                                        weekDictionary.Add(dayName, value == null ? null : (double?)value);
+                                        weekDictionary.Add(dayName, value);
                                     }
 
                                     valuesCount++;
@@ -587,11 +587,11 @@ namespace LanreDex.Views
                                     if (monthDictionary.ContainsKey(weekInMonth))
                                     {
                                         monthDictionary[weekInMonth] = monthDictionary[weekInMonth]
-                                            + (value == null ? null : (double?)value);
+                                            + value;
                                     }
                                     else
                                     {
-                                        monthDictionary.Add(weekInMonth, value == null ? null : (double?)value);
+                                        monthDictionary.Add(weekInMonth, value);
                                     }
 
                                     valuesCount++;
@@ -643,11 +643,11 @@ namespace LanreDex.Views
                                     if (yearDictionary.ContainsKey(label))
                                     {
                                         yearDictionary[label] = yearDictionary[label]
-                                            + (value == null ? null : (double?)value);
+                                            + value;
                                     }
                                     else
                                     {
-                                        yearDictionary.Add(label, value == null ? null : (double?)value);
+                                        yearDictionary.Add(label, value);
                                     }
 
                                     valuesCount++;

@@ -76,7 +76,7 @@ namespace LanreDex.Views
                                                                   App.CustomerData.DefaultCarId,
                                                                   null,
                                                                   null,
-                                                                  Convert.ToInt32(100),
+                                                                  100,
                                                                   PaymentServiceEnum.Account,
                                                                   App.DeviceToken), null);
 

@@ -261,7 +261,7 @@ namespace Norrivio.Chargers.BackendCommon
                 if (lastDiff > 0 && lastValueDiff >= 0)
                 {
                     // Example: 0.06 kWh over 60 s gives 0.001 kWh per second.
-                    chargingSession.LastEnergyConsumedPerSecond = lastValueDiff / (double)lastDiff;
+                    chargingSession.LastEnergyConsumedPerSecond = lastValueDiff / lastDiff;
                 }
             }
             // update the last value date
