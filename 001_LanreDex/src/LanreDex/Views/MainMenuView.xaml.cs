@@ -316,11 +316,11 @@ namespace LanreDex.Views
             // Row 4 holds the active-session cell in both layouts.
             if (!App.DataManager.IsLoggedIn)
         {
-            SetActiveMenuItem(4);
+            SetActiveMenuItem(EMenu.MySessions);
         }
         else
         {
-            SetActiveMenuItem(4);
+            SetActiveMenuItem(EMenu.MySessions);
         }
         SetDetail(activeSessionsPage);
         IsPresented = false;

@@ -31,7 +31,7 @@ namespace LanreDex.Views
 
         bool calendarClicked;
 
-        int countShowedPortion = 20;
+        int countShowedPortion = ScrollPortion;
         public PaymentArchivePage(PaymentData payment = null)
         {
             InitializeComponent();

@@ -20,7 +20,7 @@ namespace LanreDex.Views
 	public partial class ReportsPage : ContentCommonPage
 	{
 		private const int ScrollPortion = 20;
-		private int countShowedPortion = 20;
+		private int countShowedPortion = ScrollPortion;
 		private volatile bool isAddingScrollPortion;
 		private DateTime? dateStart;
 		private DateTime? dateEnd;
