@@ -3,7 +3,7 @@ using Xunit;
 
 namespace LanreDex.Tests
 {
-    // The backend stand-in prices sessions with these rules of the first commit's BackendCommon.
+    // The backend stand-in prices sessions with these BackendCommon rules.
     public class ChargingRulesTests
     {
         static TariffData Tariff(double price, PriceTypeEnum type) =>

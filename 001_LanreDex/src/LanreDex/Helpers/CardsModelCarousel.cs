@@ -4,7 +4,7 @@ namespace LanreDex.Helpers
 {
     /// <summary>
     /// One payment-option card of the RefillPage and ChargingModeView carousels. SecureCardNumber
-    /// notifies because ChargingModeView.3 rewrites the account balances on cards already shown.
+    /// notifies because ChargingModeView.Selections rewrites the account balances on cards already shown.
     /// </summary>
     public class CardsModelCarousel : INotifyPropertyChanged
     {

@@ -5,7 +5,7 @@ using Xamarin.Forms;
 namespace LanreDex.Views
 {
     /// <summary>
-    /// The named views that LoginPage.2's InitializeComponent builds.
+    /// The named views that LoginPage.Layout's InitializeComponent builds.
     /// </summary>
     public partial class LoginPage
     {

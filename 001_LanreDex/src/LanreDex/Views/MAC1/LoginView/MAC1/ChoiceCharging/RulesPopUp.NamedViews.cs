@@ -3,7 +3,7 @@ using Xamarin.Forms;
 namespace LanreDex.Views.MAC1.LoginView.MAC1.ChoiceCharging
 {
 	/// <summary>
-	/// The named views that RulesPopUp.2's InitializeComponent builds.
+	/// The named views that RulesPopUp.Layout's InitializeComponent builds.
 	/// </summary>
 	public partial class RulesPopUp
 	{

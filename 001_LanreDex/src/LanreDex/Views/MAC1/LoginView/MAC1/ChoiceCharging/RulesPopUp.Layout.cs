@@ -131,7 +131,7 @@ namespace LanreDex.Views.MAC1.LoginView.MAC1.ChoiceCharging
 				Margin = new Thickness(0, 0, 0, 15)
 			};
 
-			// The rows are RuleItems, which .3's template binds.
+			// The rows are RuleItems, which CreateRuleItemTemplate binds.
 			this.Resources["RuleItem"] = CreateRuleItemTemplate();
 			ListViewItem = new ListView(ListViewCachingStrategy.RecycleElement)
 			{

@@ -58,7 +58,7 @@ namespace LanreDex.Views
 			EditButton.IsEnabled = App.Cards.Count != 0;
 		}
 
-		// The cross on a row of CardsPage.3's template removes the row's card.
+		// The cross on a row of the CardRowTemplate removes the row's card.
 		void RemoveCell_Tapped(object sender, System.EventArgs e)
 		{
 			Handle_Tapped(sender, e);

@@ -7,7 +7,7 @@ using Xamarin.Forms;
 namespace LanreDex.Views
 {
     /// <summary>
-    /// The constructor, state and port buttons that the other StationInfoPage pieces use.
+    /// The constructor, state and port buttons that the rest of StationInfoPage uses.
     /// </summary>
     public partial class StationInfoPage
     {

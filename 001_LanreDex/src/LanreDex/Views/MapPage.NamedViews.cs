@@ -3,7 +3,7 @@ using Xamarin.Forms;
 namespace LanreDex.Views
 {
 	/// <summary>
-	/// The named views that MapPage.4's InitializeComponent builds.
+	/// The named views that MapPage.Layout's InitializeComponent builds.
 	/// </summary>
 	public partial class MapPage
 	{

@@ -1,7 +1,7 @@
 namespace LanreDex.Views
 {
     /// <summary>
-    /// The constructor no piece has: MainMenuView builds the page with new SettingsView().
+    /// MainMenuView builds the page with new SettingsView().
     /// </summary>
     public partial class SettingsView
     {
