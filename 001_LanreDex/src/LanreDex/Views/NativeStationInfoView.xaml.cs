@@ -7,7 +7,7 @@ using System.Reflection;
 using LanreDex.Helpers;
 using LanreDex.Models;
 using LanreDex.Res;
-using LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._5_MapView;
+using LanreDex.Views.MAC1.LoginView.MAC1.MapView;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

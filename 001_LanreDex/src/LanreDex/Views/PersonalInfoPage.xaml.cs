@@ -257,7 +257,7 @@ namespace LanreDex.Views
             if (App.IsClickDelayed())
                 return;
 
-            await App.PushAsync(new LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalInfo.RfidsCardPage());
+            await App.PushAsync(new LanreDex.Views.MAC1.LoginView.MAC1.PersonalInfo.RfidsCardPage());
         }
 
         private async void SupportInfo_Clicked(object sender, EventArgs e)

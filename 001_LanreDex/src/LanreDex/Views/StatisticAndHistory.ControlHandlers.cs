@@ -33,7 +33,7 @@ namespace LanreDex.Views
             }
             
             string chartTextColor = GetHexString(mainText);
-            var charts = new _0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._5_MapView.ChartView(chartEntries, chartTextColor, false);
+            var charts = new MAC1.LoginView.MAC1.MapView.ChartView(chartEntries, chartTextColor, false);
             charts.ClassId = "chart";
             StatisticsGrid.Children.Add(charts);
             // The chart belongs in row 3 of StatisticsGrid.

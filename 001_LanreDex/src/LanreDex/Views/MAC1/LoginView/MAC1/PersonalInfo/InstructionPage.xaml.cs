@@ -10,7 +10,7 @@ using LanreDex.Models;
 using Norrivio.Chargers.BackendCommon;
 using Xamarin.Forms.Xaml;
 
-namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalInfo
+namespace LanreDex.Views.MAC1.LoginView.MAC1.PersonalInfo
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InstructionPage : ContentPage

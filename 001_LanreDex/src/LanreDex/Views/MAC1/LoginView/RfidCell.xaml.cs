@@ -5,11 +5,11 @@ using Xamarin.Forms.Xaml;
 using LanreDex.Res;
 using LanreDex.Helpers;
 using LanreDex.Models;
-using LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalInfo;
+using LanreDex.Views.MAC1.LoginView.MAC1.PersonalInfo;
 
 using Norrivio.Chargers.BackendCommon;
 
-namespace LanreDex.Views._0._1_MAC_1._1_LoginView
+namespace LanreDex.Views.MAC1.LoginView
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class RfidCell : ContentView

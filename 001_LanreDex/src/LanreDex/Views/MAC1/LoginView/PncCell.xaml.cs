@@ -4,7 +4,7 @@ using LanreDex.Res;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace LanreDex.Views._0._1_MAC_1._1_LoginView
+namespace LanreDex.Views.MAC1.LoginView
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PncCell : ContentView
@@ -25,7 +25,7 @@ namespace LanreDex.Views._0._1_MAC_1._1_LoginView
             if (rfid.Type == Norrivio.Chargers.BackendCommon.RfidType.PnC.ToString())
                 isNFC = true;
 
-            await Navigation.PushAsync(new LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalInfo.RfidEditPage(isEdit:true, placeHolderValue: rfid.Value, placeHolderComment: rfid.Comments, isPlugnCharge: isNFC,false,"",rfid));
+            await Navigation.PushAsync(new LanreDex.Views.MAC1.LoginView.MAC1.PersonalInfo.RfidEditPage(isEdit:true, placeHolderValue: rfid.Value, placeHolderComment: rfid.Comments, isPlugnCharge: isNFC,false,"",rfid));
 
         }
         private void RemoveCell_Tapped(object sender, EventArgs args)

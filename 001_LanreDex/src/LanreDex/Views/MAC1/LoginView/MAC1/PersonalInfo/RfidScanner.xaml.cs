@@ -11,7 +11,7 @@ using Norrivio.Chargers.BackendCommon;
 using Lottie.Forms;
 
 
-namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalInfo
+namespace LanreDex.Views.MAC1.LoginView.MAC1.PersonalInfo
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RfidScanner : ContentPage

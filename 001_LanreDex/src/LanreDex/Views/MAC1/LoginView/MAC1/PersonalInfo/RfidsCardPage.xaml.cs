@@ -13,7 +13,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DeviceDisplay = Xamarin.Essentials.DeviceDisplay;
 
-namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalInfo
+namespace LanreDex.Views.MAC1.LoginView.MAC1.PersonalInfo
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RfidsCardPage : ContentPage

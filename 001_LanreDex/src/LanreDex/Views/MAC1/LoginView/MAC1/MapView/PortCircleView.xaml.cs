@@ -2,7 +2,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._5_MapView
+namespace LanreDex.Views.MAC1.LoginView.MAC1.MapView
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PortCircleView

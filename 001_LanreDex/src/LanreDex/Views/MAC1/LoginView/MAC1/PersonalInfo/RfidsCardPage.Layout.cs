@@ -6,7 +6,7 @@ using Xamarin.Forms.Internals;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
 
-namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalInfo
+namespace LanreDex.Views.MAC1.LoginView.MAC1.PersonalInfo
 {
 	public partial class RfidsCardPage : ContentPage
 	{

@@ -12,7 +12,7 @@ using LanreDex.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace LanreDex.Views._0._1_MAC_1._1_LoginView._0._1_MAC_1._1._1._1_PersonalInfo
+namespace LanreDex.Views.MAC1.LoginView.MAC1.PersonalInfo
 {
     public partial class RfidEditPage : ContentPage
     {
