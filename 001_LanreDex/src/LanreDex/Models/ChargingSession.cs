@@ -288,10 +288,10 @@ namespace LanreDex.Models
                 }
                 // Statuses not listed in the switch, and strings that do not parse, fall through
                 // to "EG".
-                var se = App.ParseEnum<ChargingSessionStatusEnum>(Status, null);
-                if (se != null)
+                var status = App.ParseEnum<ChargingSessionStatusEnum>(Status, null);
+                if (status != null)
                 {
-                    switch (se)
+                    switch (status)
                     {
                         case ChargingSessionStatusEnum.SessionStart:
                             return "EO";

@@ -394,11 +394,11 @@ namespace LanreDex.Views
                                 // Crashes and does not stop navigation to the main menu.
                                 App.Notifications = await App.DataManager.GetNotifications(App.CustomerData?.Id, DateTime.MinValue, DateTime.Now.AddDays(1), 50, "desc");
 
-                                var CD = await App.DataManager.GetCustomerData();
+                                var customerData = await App.DataManager.GetCustomerData();
 
-                                App.RFIDs = CD.RFIDs;
+                                App.RFIDs = customerData.RFIDs;
 
-                                if (CD.RFIDs.Count == 0)
+                                if (customerData.RFIDs.Count == 0)
                                 {
                                     Console.WriteLine();
                                 }

@@ -342,10 +342,10 @@ namespace LanreDex.Views
                                   // The list was cleared above, so a match here comes only from a
                                   // repeated Id. The later entry replaces the earlier row and
                                   // moves to the end.
-                                  var pan = StackViewFuel.Children.FirstOrDefault(n => n.ClassId == stations.ElementAt(i).Id.ToString());
-                                if (pan != null)
+                                  var existingRow = StackViewFuel.Children.FirstOrDefault(n => n.ClassId == stations.ElementAt(i).Id.ToString());
+                                if (existingRow != null)
                                 {
-                                    StackViewFuel.Children.Remove(pan);
+                                    StackViewFuel.Children.Remove(existingRow);
                                 }
                                 StackViewFuel.Children.Add(grid);
                                 }

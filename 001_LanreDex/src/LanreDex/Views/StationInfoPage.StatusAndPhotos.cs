@@ -63,10 +63,10 @@ namespace LanreDex.Views
             SetAciveSessionButton();
             // Looks the station up again by Id in App.AllStations. If it is absent, the current
             // station and ports are left unchanged.
-            var sa = App.AllStations.FirstOrDefault(s => s.Value.Id == station.Id).Value;
-            if (sa != null)
+            var updatedStation = App.AllStations.FirstOrDefault(s => s.Value.Id == station.Id).Value;
+            if (updatedStation != null)
             {
-                station = sa;
+                station = updatedStation;
                 // The ports are redrawn on the main thread.
                 Device.BeginInvokeOnMainThread(UpdatePorts);
             }
