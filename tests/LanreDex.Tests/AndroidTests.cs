@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using LanreDex.Helpers;
@@ -67,6 +68,14 @@ namespace LanreDex.Tests
             using (var wide = SKBitmap.Decode(DeviceScreen.Invoke(() => media.ResizeImage(Png(300, 100), 60, 60))))
             {
                 Assert.Equal((60, 20), (wide.Width, wide.Height));
+            }
+            // A photo already at the size asked for, as a file.
+            var photo = Path.Combine(app.DataDir, "photo.png");
+            Directory.CreateDirectory(app.DataDir);
+            File.WriteAllBytes(photo, Png(50, 50));
+            using (var sameSize = SKBitmap.Decode(DeviceScreen.Invoke(() => media.ResizeImage(photo, 50, 50))))
+            {
+                Assert.Equal((50, 50), (sameSize.Width, sameSize.Height));
             }
             var notAnImage = new byte[] { 1, 2, 3 };
             Assert.Same(notAnImage, DeviceScreen.Invoke(() => media.ResizeImage(notAnImage, 50, 50)));

@@ -73,8 +73,12 @@ namespace LanreDex.Droid.Helpers
             // The int cast truncates fractional sizes.
             Bitmap newImage = Bitmap.CreateScaledBitmap(bitmap, (int)newWidth, (int)newHeight, true);
 
-            // The source is recycled once scaled and must not be used after this.
-            bitmap.Recycle();
+            // The source is recycled once scaled and must not be used after this. At the same size
+            // Android hands back the source itself, which is still needed below.
+            if (newImage != bitmap)
+            {
+                bitmap.Recycle();
+            }
 
             using (MemoryStream memStream = new MemoryStream())
             {

@@ -77,6 +77,11 @@ namespace Android.Graphics
             {
                 throw new ArgumentException("width and height must be > 0");
             }
+            // As on Android, a bitmap already at the asked size comes back itself.
+            if (src.Width == dstWidth && src.Height == dstHeight)
+            {
+                return src;
+            }
             var scaled = src.Pixels.Resize(new SKImageInfo(dstWidth, dstHeight), filter ? SKFilterQuality.Medium : SKFilterQuality.None);
             return new Bitmap(scaled);
         }
