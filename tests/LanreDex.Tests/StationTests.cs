@@ -52,6 +52,16 @@ namespace LanreDex.Tests
         }
 
         [Fact]
+        public async Task WithoutAPositionAPinStillOpensItsCard()
+        {
+            await using var app = await AppSession.StartAsync();
+            app.SignIn();
+            app.DoUntil("[alert] GPS is off", "wait 1");
+            var card = app.DoUntil("Label#StationName \"River Park\"", "answer No", "tap MapCluster", "wait 2", "tap River Park");
+            Assert.Contains("Label#StationName \"River Park\"", card);
+        }
+
+        [Fact]
         public async Task ASearchByPartOfANameFindsTheStationOnTheMapAndInTheNearestList()
         {
             await using var app = await SignedInAsync();

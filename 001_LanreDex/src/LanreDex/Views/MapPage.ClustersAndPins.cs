@@ -199,10 +199,12 @@ namespace LanreDex.Views
                         this.stationInfoView = OtherStationInfoView;
                     }
                                         
-                    // This requires App.CurrentPosition to have a value. Without one, reading
-                    // .Value throws and the error is reported by the catch below.
-                    station.Distance = DistanceMap.GetDistance(App.CurrentPosition.Value.Latitude, App.CurrentPosition.Value.Longitude, station.Position.Latitude, station.Position.Longitude).ToString();
-                    station.DistanceStr = DistanceMap.GetKilometers(station.Distance);
+                    // Without a current position the distance is left as it is, and the panel still opens.
+                    if (App.CurrentPosition != null)
+                    {
+                        station.Distance = DistanceMap.GetDistance(App.CurrentPosition.Value.Latitude, App.CurrentPosition.Value.Longitude, station.Position.Latitude, station.Position.Longitude).ToString();
+                        station.DistanceStr = DistanceMap.GetKilometers(station.Distance);
+                    }
                     this.stationInfoView.BindingContext = station;
                     this.ChangeStationInfoViewVisibility(true);
                     if (this.isShowNativeStation)
