@@ -544,7 +544,8 @@ namespace LanreDex.Views
                 if (cluster is MapCluster)
                 {
                     int portsCount = 0;
-                    foreach (var port in station.Ports)
+                    // The count covers every station in the cluster, not only the one that changed.
+                    foreach (var port in ((MapCluster)cluster).HiddenPoints.Keys.Where(this.stations.ContainsKey).SelectMany(placeId => this.stations[placeId].Ports))
                     {
                         PortTypeEnum? portType = App.ParseEnum<PortTypeEnum>(port.PortType, null);
                         // In this count, a port whose type cannot be parsed still counts, as does
