@@ -115,8 +115,9 @@ namespace LanreDex.Views
                                 // Flags the shared list as modified for code that reads
                                 // App.IsStationsChanged.
                                 App.IsStationsChanged = true;
-                                oldstation = station;
                             }
+                            // Every port above is compared with the snapshot from before this poll.
+                            oldstation = station;
                         }
                         else
                         {
